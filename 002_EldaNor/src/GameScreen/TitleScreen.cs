@@ -1,0 +1,260 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Content;
+using Integrity.Screen;
+using Integrity.Component;
+using Integrity.Work;
+
+using Integrity.Utils;
+using Integrity;
+using EldaNor.Level;
+using Integrity.Memento;
+using EldaNor.ParticleSystem;
+using EldaNor.Catalog;
+using Microsoft.Xna.Framework.Graphics.PackedVector;
+using Integrity.Input;
+using EldaNor.GamePlay;
+using Integrity.Descriptor;
+
+namespace EldaNor.GameScreen
+{
+    /// <summary>
+    /// This screen fades in the title over a background and then emits
+    /// smoke particles. Pressing Start on any gamepad, or Enter, moves from
+    /// this screen into the main menu.
+    /// </summary>
+    public class TitleScreen : GameScreen
+    {
+        Texture2D startButtonTexture;
+        Rectangle startButtonTexturesRec;
+        
+        Vector2 startButtonPos;
+
+        int centerX; //center of the screen
+
+        WorkEventSoundPlay soundPlay;
+
+        Vector2 titlePos;  //title "Avatar"    title screen
+        Vector2 titlePos1; //title "Scent Wars" title screen
+        ParticleManagerComponent pmc;
+
+        Texture2D gameTitleTexture;
+        Texture2D gameTitleTexture1;
+        ICameraService cameraService;
+
+        byte titleAlpha = 0;
+        byte backgroundAlpha = 0;
+
+        #region Initialization
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public TitleScreen(Game g) : base(g)
+        {
+            screenManagerService = (IScreenManagerService)g.Services.GetService(typeof(IScreenManagerService));
+            spriteBatch = new SpriteBatch(g.GraphicsDevice);
+
+            // Midpoint of the viewport in screen pixels, used to centre the titles and the "Press
+            // Start" text.
+            centerX = (g.GraphicsDevice.Viewport.X + g.GraphicsDevice.Viewport.Width) / 2;
+
+            gameTitleTexture = g.Content.Load<Texture2D>("TitleAvatar");
+            gameTitleTexture1 = g.Content.Load<Texture2D>("TitleScentWars");
+
+            startButtonTexture = g.Content.Load<Texture2D>("xboxControllerStart");
+            // Placed 100 pixels above the bottom of the title-safe area so the prompt stays
+            // visible on screens that crop edges.
+            startButtonPos.Y = g.GraphicsDevice.Viewport.TitleSafeArea.Y + g.GraphicsDevice.Viewport.TitleSafeArea.Height - 100;
+            Vector2 start = TitleScreen.Font18pt.MeasureString("Press Start");
+            startButtonPos.X = centerX - (start.X / 2);
+
+            // The button icon is drawn at half its texture size, 10 pixels higher than the text
+            // and 5 pixels right of its end.
+            startButtonTexturesRec.Y = (int)startButtonPos.Y-10;
+            startButtonTexturesRec.Width = startButtonTexture.Width / 2;
+            startButtonTexturesRec.X = (int)(startButtonPos.X + start.X + 5);
+            startButtonTexturesRec.Height = startButtonTexture.Height/2;
+
+            titlePos.X = (int)(centerX-(gameTitleTexture.Width / 2));
+            titlePos.Y = g.GraphicsDevice.Viewport.TitleSafeArea.Top+50;
+
+            titlePos1.X = (int)(centerX-(gameTitleTexture1.Width / 2));
+            // The second title line sits directly below the first, its top at the first texture's
+            // bottom.
+            titlePos1.Y = titlePos.Y + gameTitleTexture.Height;
+
+            IAudioEngineService audioEngineService = (IAudioEngineService)base.Game.Services.GetService(typeof(IAudioEngineService));
+            
+            WorkEventSoundPlayBackground soundBackground = new WorkEventSoundPlayBackground();
+            soundBackground.ScreenManagerService = screenManagerService;
+            soundBackground.SoundBank = audioEngineService.SoundBank;
+            soundBackground.SoundName = "Rising Light";
+            // Background music is queued once when the screen is built; the select sound is only
+            // prepared here and queued on Start.
+            soundBackground.AddToWorkQueueMethod = Worker.AddNormal;
+            soundBackground.AddToQueue();
+
+            soundPlay = new WorkEventSoundPlay();
+            soundPlay.SoundBank = audioEngineService.SoundBank;
+            soundPlay.SoundName = "Select";
+            soundPlay.AddToWorkQueueMethod = Worker.AddNormal;
+        }
+
+        public override void AddServices()
+        {
+            base.AddServices();
+            Camera camera = new Camera(base.Game);
+            CameraDescription cameraDescription = new CameraDescription();
+            // Camera sits 6.5 units back on Z looking at the origin, so the smoke emitted around y
+            // = -3 shows near the lower edge of the view.
+            cameraDescription.FieldOfView = MathHelper.ToRadians(45.0f);
+
+            IGraphicsDeviceService graphicsDeviceService = (IGraphicsDeviceService)base.Game.Services.GetService(typeof(IGraphicsDeviceService));
+            cameraDescription.AspectRatio = graphicsDeviceService.GraphicsDevice.Viewport.AspectRatio;
+            cameraDescription.NearPlainDistance = .01f;
+            cameraDescription.FarPlainDistance = 200.0f;
+            Vector3 pos = new Vector3(0.0f,0.0f, 6.5f);
+            cameraDescription.Position = pos;
+            cameraDescription.OriginReference = pos;
+            cameraDescription.Target = Vector3.Zero;
+            cameraDescription.UpVector = Vector3.Up;
+            cameraDescription.RightVector = Vector3.UnitX;
+
+            camera.Initialize(cameraDescription);
+            base.Add(camera);
+
+            cameraService = (ICameraService)base.Game.Services.GetService(typeof(ICameraService));
+
+            pmc = new ParticleManagerComponent(base.Game);
+            IntegrityDescription des = new IntegrityDescription();
+            pmc.Initialize(des);
+            base.Add(pmc);
+        }
+        
+        public override void Update()
+        {
+            // Fades run in sequence: the title rises by 3 per update, then the background, and
+            // only then is smoke emitted. Steps of 3 reach exactly 255 after 85 updates, so the
+            // byte never wraps.
+            if(titleAlpha < 255) {
+                titleAlpha += 3;
+            }
+            else if(backgroundAlpha < 255)
+            {
+                backgroundAlpha += 3;
+            }
+            else
+            {
+                AddSmoke();
+            }
+
+            base.Update();
+
+            // Pads are checked in order One to Four and the first one pressing Start becomes the
+            // primary player; the return stops later checks from overriding it.
+            GamePadState gpState = GamePad.GetState(PlayerIndex.One);
+            GamePadButtons b = gpState.Buttons;
+            if (b.Start == ButtonState.Pressed)
+            {
+                soundPlay.AddToQueue();
+                screenManagerService.PrimaryPlayerIndex = PlayerIndex.One;
+                Start();
+                return;
+            }
+            GamePadState gpState2 = GamePad.GetState(PlayerIndex.Two);
+            GamePadButtons b2 = gpState2.Buttons;
+            if (b2.Start == ButtonState.Pressed)
+            {
+                soundPlay.AddToQueue();
+                screenManagerService.PrimaryPlayerIndex = PlayerIndex.Two;
+                Start();
+                return;
+            }
+
+            GamePadState gpState3 = GamePad.GetState(PlayerIndex.Three);
+            GamePadButtons b3 = gpState3.Buttons;
+            if (b3.Start == ButtonState.Pressed)
+            {
+                soundPlay.AddToQueue();
+                screenManagerService.PrimaryPlayerIndex = PlayerIndex.Three;
+                Start();
+                return; 
+            }
+
+            GamePadState gpState4 = GamePad.GetState(PlayerIndex.Four);
+            GamePadButtons b4 = gpState4.Buttons;
+            if (b4.Start == ButtonState.Pressed)
+            {
+                soundPlay.AddToQueue();
+                screenManagerService.PrimaryPlayerIndex = PlayerIndex.Four;
+                Start();
+                return;
+            }
+
+            // Start on enter key was pressed
+            KeyboardState kb = Keyboard.GetState();
+            // Enter on the keyboard makes player One primary.
+            if (kb.IsKeyDown(Keys.Enter))
+            {
+                soundPlay.AddToQueue();
+                screenManagerService.PrimaryPlayerIndex = PlayerIndex.One;
+                Start();
+            }
+        }
+
+        public override void Draw()
+        {
+            spriteBatch.Begin();
+            // Background is drawn first with its own alpha so particles and titles appear on top.
+            spriteBatch.Draw(titleTexture, Vector2.Zero, new Color(255, 255, 255, backgroundAlpha));
+            spriteBatch.End();
+
+            // Depth testing is switched on for the 3D particle pass, which follows.
+            base.Game.GraphicsDevice.RenderState.DepthBufferEnable = true;
+
+            //this worker draws each particle
+            base.Draw();
+
+            // Blending is enabled so the titles and prompt can fade using their alpha values.
+            base.Game.GraphicsDevice.RenderState.AlphaBlendEnable = true;
+
+            spriteBatch.Begin();
+            spriteBatch.Draw(gameTitleTexture, titlePos, new Color(255, 255, 255, titleAlpha));
+            spriteBatch.Draw(gameTitleTexture1, titlePos1, new Color(255, 255, 255, titleAlpha));
+            // Prompt and button fade with the background, so they appear only after the titles are
+            // fully shown.
+            spriteBatch.DrawString(TitleScreen.Font18pt, "Press Start", startButtonPos, new Color(255, 255, 255, backgroundAlpha));
+            spriteBatch.Draw(startButtonTexture, startButtonTexturesRec, new Color(255, 255, 255, backgroundAlpha));
+            spriteBatch.End();
+        }
+        #endregion
+
+        /// <summary>
+        /// Swaps to a transition screen between this one and the main menu instead of jumping
+        /// straight to the menu.
+        /// </summary>
+        private void Start()
+        {
+            MainMenuScreen mms = new MainMenuScreen(Game);
+            TransitionScreen ts = new TransitionScreen(Game, this, mms);
+            screenManagerService.CurrentScreen = ts;
+        }
+
+        private void AddSmoke()
+        {
+            // Emits two spice plumes on the left and two skunk plumes on the right, mirrored
+            // around x = 0, each update once fades are done.
+            Vector3 p = new Vector3(-2, -3, 0);
+            pmc.AddParticle(ParticleManagerComponent.TYPE_SPICE_TITLE, 5, ref p);
+            p = new Vector3(-2.5f, -3, 0);
+            pmc.AddParticle(ParticleManagerComponent.TYPE_SPICE_TITLE, 5, ref p);
+
+            p = new Vector3(2, -3, 0);
+            pmc.AddParticle(ParticleManagerComponent.TYPE_SKUNK_TITLE, 5, ref p);
+            p = new Vector3(2.5f, -3, 0);
+            pmc.AddParticle(ParticleManagerComponent.TYPE_SKUNK_TITLE, 5, ref p);
+        }
+    }
+}

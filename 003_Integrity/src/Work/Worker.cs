@@ -1,0 +1,196 @@
+using System.Collections.Generic;
+using System.Threading;
+using Microsoft.Xna.Framework;
+
+namespace Integrity.Work
+{
+    public class Worker
+    {
+        /// <summary>
+        /// The four queues and wait handles are static and shared by every worker of the same
+        /// priority. They are created by the first Worker constructed.
+        /// </summary>
+        private static Queue<WorkEvent> highestPriorityRequests = null;
+        private static Queue<WorkEvent> aboveNormalPriorityRequests = null;
+        private static Queue<WorkEvent> normalPriorityRequests = null;
+        private static Queue<WorkEvent> belowNormalPriorityRequests = null;
+
+        private static AutoResetEvent highestPriorityWaitHandle;
+        private static AutoResetEvent aboveNormalPriorityWaitHandle;
+        private static AutoResetEvent normalPriorityWaitHandle;
+        private static AutoResetEvent belowNormalPriorityWaitHandle;
+
+        public static AddToWorkQueue AddHighest = AddHighestPriorityRequest;
+        public static AddToWorkQueue AddAboveNormal = AddAboveNormalPriorityRequest;
+        public static AddToWorkQueue AddNormal = AddNormalPriorityRequest;
+        public static AddToWorkQueue AddBelowNormal = AddBelowNormalPriorityRequest;
+
+        private Queue<WorkEvent> workRequestList;
+
+        private bool exitFlag;
+        public bool DoneFlag { get { return doneFlag; } }
+
+        private int processor = 0;
+        private AutoResetEvent waitHandle = null;
+        private bool doneFlag = false;
+        public Worker(int priority, int processor)
+        {
+            this.processor = processor;
+            // These lazy checks are not locked, so workers must be created from a single thread.
+            if (highestPriorityRequests == null)
+            {
+                highestPriorityRequests = new Queue<WorkEvent>();
+                highestPriorityWaitHandle = new AutoResetEvent(false);
+            }
+            if (aboveNormalPriorityRequests == null)
+            {
+                aboveNormalPriorityRequests = new Queue<WorkEvent>();
+                aboveNormalPriorityWaitHandle = new AutoResetEvent(false);
+            }
+            if (normalPriorityRequests == null)
+            {
+                normalPriorityRequests = new Queue<WorkEvent>();
+                normalPriorityWaitHandle = new AutoResetEvent(false);
+            }
+            if (belowNormalPriorityRequests == null)
+            {
+                belowNormalPriorityRequests = new Queue<WorkEvent>();
+                belowNormalPriorityWaitHandle = new AutoResetEvent(false);
+            }
+
+            exitFlag = false;
+            doneFlag = false;
+            // Priority 0 maps to highest and 3 to below normal. Any other value leaves
+            // workRequestList and waitHandle null, and ThreadRun then fails.
+            switch (priority)
+            {
+                case 0:
+                    {
+                        workRequestList = highestPriorityRequests;
+                        waitHandle = highestPriorityWaitHandle;
+                        break;
+                    }
+                case 1:
+                    {
+                        workRequestList = aboveNormalPriorityRequests;
+                        waitHandle = aboveNormalPriorityWaitHandle;
+                        break;
+                    }
+                case 2:
+                    {
+                        workRequestList = normalPriorityRequests;
+                        waitHandle = normalPriorityWaitHandle;
+                        break;
+                    }
+                case 3:
+                    {
+                        workRequestList = belowNormalPriorityRequests;
+                        waitHandle = belowNormalPriorityWaitHandle;
+                        break;
+                    }
+            }
+        }
+        public bool ExitFlag
+        {
+            get { return exitFlag; }
+            set { exitFlag = value; }
+        }
+        /// <summary>
+        /// Used to release a worker blocked on its wait handle, for example after setting ExitFlag.
+        /// Each call releases only one waiting worker.
+        /// </summary>
+        public void Wakeup()
+        {
+            waitHandle.Set();
+        }
+        public WorkEvent GetNextPriorityRequest(Queue<WorkEvent> requestList)
+        {
+            lock (requestList)
+            {
+                if (requestList.Count > 0)
+                {
+                    WorkEvent br = requestList.Dequeue();
+                    // The state changes inside the lock, so no two workers can take and start the
+                    // same request.
+                    br.StateEntity.State = WorkState.PROCESSING_STATE;
+                    return br;
+                }
+            }
+            return null;
+        }
+        public static void AddHighestPriorityRequest(WorkEvent behaviorRequest)
+        {
+            lock (highestPriorityRequests)
+            {
+                highestPriorityRequests.Enqueue(behaviorRequest);
+            }
+            // Set is called after the lock is released. An AutoResetEvent releases one worker, and
+            // extra signals while the event is already set are merged into one.
+            highestPriorityWaitHandle.Set();
+        }
+        public static void AddAboveNormalPriorityRequest(WorkEvent behaviorRequest)
+        {
+            lock (aboveNormalPriorityRequests)
+            {
+                aboveNormalPriorityRequests.Enqueue(behaviorRequest);
+            }
+            aboveNormalPriorityWaitHandle.Set();
+        }
+        public static void AddNormalPriorityRequest(WorkEvent behaviorRequest)
+        {
+            lock (normalPriorityRequests)
+            {
+                normalPriorityRequests.Enqueue(behaviorRequest);
+            }
+            normalPriorityWaitHandle.Set();
+        }
+        public static void AddBelowNormalPriorityRequest(WorkEvent behaviorRequest)
+        {
+            lock (belowNormalPriorityRequests)
+            {
+                belowNormalPriorityRequests.Enqueue(behaviorRequest);
+            }
+            belowNormalPriorityWaitHandle.Set();
+        }
+        /// <summary>
+        /// Handle all behavior requests in the BehaviorRequest queue.
+        /// </summary>
+        public void ThreadRun()
+        {
+            // Set process to whatever we entered... processor[processor]
+            System.Threading.Thread thread = System.Threading.Thread.CurrentThread;
+            WorkEvent request;
+            // Affinity pins the thread to one hardware thread on Xbox 360, which is the only
+            // platform where this call exists.
+            thread.SetProcessorAffinity(new int[] { processor });
+            request = null;
+            while (!exitFlag)
+            {
+                request = GetNextPriorityRequest(workRequestList);
+
+                if (request == null)
+                {
+                    // Blocks until an enqueue or Wakeup. Another worker may take the item first,
+                    // so the loop checks the queue again.
+                    waitHandle.WaitOne();
+                }
+                else
+                {
+                    request.Execute();
+                    request.Complete();
+                    // Yields after each job so that other threads get processor time.
+                    Thread.Sleep(1);
+                }
+            }
+            // Pending requests are dropped without Complete on exit, so their owners never see
+            // COMPLETE_STATE. This queue is shared, so other workers of the same priority lose
+            // them as well.
+            lock (workRequestList)
+            {
+                workRequestList.Clear();
+            }
+            doneFlag = true;
+        }
+    }
+
+}
