@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
-using Samples.Platform;
 using System.Linq;
 using EldaNor.GameScreen;
 using EldaNor.Sound;
@@ -70,7 +69,7 @@ namespace EldaNor
 		{
 			GraphicsDevice.Clear( Color.Black );
 			// Depth testing is turned back on each frame before screens draw 3D models.
-			GraphicsDevice.RenderState.DepthBufferEnable = true;
+			GraphicsDevice.DepthStencilState = DepthStencilState.Default;
 			screenManager.Draw();
 			base.Draw( gameTime );
 		}

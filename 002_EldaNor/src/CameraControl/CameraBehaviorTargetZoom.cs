@@ -2,11 +2,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Storage;
 
 using Integrity.Avatar;
 using Integrity.Screen;
-using Integrity.Sound;
 using Integrity.Utils;
 using Integrity.Component;
 using Integrity.Work;

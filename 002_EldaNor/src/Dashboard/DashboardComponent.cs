@@ -8,7 +8,6 @@ using EldaNor.CommonDescription;
 using Integrity.Screen;
 using EldaNor.Player;
 using Integrity.Work;
-using Integrity.Map;
 using EldaNor.StageExit;
 using Integrity.Utils;
 using EldaNor.Stage;
@@ -388,7 +387,7 @@ namespace EldaNor.Dashboard
 
             // Depth testing is turned off so the 2D overlay is not hidden by scene depth. It is
             // restored at the end of Draw.
-            GraphicsDevice.RenderState.DepthBufferEnable = false;
+            GraphicsDevice.DepthStencilState = DepthStencilState.None;
             
             spriteBatch.Begin();
 
@@ -458,7 +457,7 @@ namespace EldaNor.Dashboard
             spriteBatch.DrawString(GameScreen.GameScreen.Font14pt, orderString, orderPosition, Color.White);            
           
             spriteBatch.End();
-            GraphicsDevice.RenderState.DepthBufferEnable = true;
+            GraphicsDevice.DepthStencilState = DepthStencilState.Default;
         }
     }
 }

@@ -1,4 +1,3 @@
-using EldaNor.GameMap;
 namespace EldaNor.Explosion {
     public class ExplosionBehaviorNormal : ExplosionBehavior {
 

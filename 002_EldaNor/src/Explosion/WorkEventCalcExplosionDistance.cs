@@ -1,15 +1,9 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Integrity.Component;
-using EldaNor.Complexes;
 using EldaNor.Turret;
 using EldaNor.Barracks;
-using EldaNor.GruntBarracks;
 using EldaNor.Grunt;
-using EldaNor.Satellite;
-using EldaNor.Walls;
-using EldaNor.Stairs;
-using EldaNor.Props;
 using EldaNor.Player;
 using Integrity.Work;
 

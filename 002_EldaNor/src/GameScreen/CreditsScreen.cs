@@ -151,21 +151,21 @@ namespace EldaNor.GameScreen {
             spriteBatch.Begin();
             // The background is drawn under the particles and the text over them, hence the two
             // batches.
-            spriteBatch.Draw(titleTexture, Vector2.Zero, new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, backgroundAlpha));
+            spriteBatch.Draw(titleTexture, Vector2.Zero, new Microsoft.Xna.Framework.Color(255, 255, 255, (int)backgroundAlpha));
             spriteBatch.End();
             base.Draw();
             spriteBatch.Begin();
-            spriteBatch.DrawString(GameScreen.Font18pt, "Programmer", programmerPos, new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, titleAlpha));
-            spriteBatch.DrawString(GameScreen.Font18pt, "Jordan Vale", garyPos, new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, titleAlpha));
-            spriteBatch.DrawString(GameScreen.Font18pt, "Music Composed and Performed (Or Improvised) By Alex Morrow", musicPos, new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, titleAlpha));
-            spriteBatch.DrawString(GameScreen.Font18pt, "(C) 2010 Sample Songs Co. (BMI)", howeverPos1, new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, titleAlpha));
-            spriteBatch.DrawString(GameScreen.Font18pt, "(P) 2010 Example Audio Ltd.", recordPos1, new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, titleAlpha));
-            spriteBatch.DrawString(GameScreen.Font18pt, "Scylla And Charybdis (from the album Sample Band - Sunrise)", syllaPos, new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, titleAlpha));
-            spriteBatch.DrawString(GameScreen.Font18pt, "Composed By Alex Morrow; Performed By him and Casey Dunn", perfPos, new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, titleAlpha));
-            spriteBatch.DrawString(GameScreen.Font18pt, "(C) 1995 Sample Songs Co. (BMI)", howeverPos, new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, titleAlpha));
-            spriteBatch.DrawString(GameScreen.Font18pt, "(P) 1995 Example Audio Ltd.", recordPos, new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, titleAlpha));
-            spriteBatch.Draw(bButtonTexture, bButtonRec, Microsoft.Xna.Framework.Graphics.Color.White);
-            spriteBatch.DrawString(GameScreen.Font14pt, "Back", backPos, Microsoft.Xna.Framework.Graphics.Color.White);
+            spriteBatch.DrawString(GameScreen.Font18pt, "Programmer", programmerPos, new Microsoft.Xna.Framework.Color(255, 255, 255, (int)titleAlpha));
+            spriteBatch.DrawString(GameScreen.Font18pt, "Jordan Vale", garyPos, new Microsoft.Xna.Framework.Color(255, 255, 255, (int)titleAlpha));
+            spriteBatch.DrawString(GameScreen.Font18pt, "Music Composed and Performed (Or Improvised) By Alex Morrow", musicPos, new Microsoft.Xna.Framework.Color(255, 255, 255, (int)titleAlpha));
+            spriteBatch.DrawString(GameScreen.Font18pt, "(C) 2010 Sample Songs Co. (BMI)", howeverPos1, new Microsoft.Xna.Framework.Color(255, 255, 255, (int)titleAlpha));
+            spriteBatch.DrawString(GameScreen.Font18pt, "(P) 2010 Example Audio Ltd.", recordPos1, new Microsoft.Xna.Framework.Color(255, 255, 255, (int)titleAlpha));
+            spriteBatch.DrawString(GameScreen.Font18pt, "Scylla And Charybdis (from the album Sample Band - Sunrise)", syllaPos, new Microsoft.Xna.Framework.Color(255, 255, 255, (int)titleAlpha));
+            spriteBatch.DrawString(GameScreen.Font18pt, "Composed By Alex Morrow; Performed By him and Casey Dunn", perfPos, new Microsoft.Xna.Framework.Color(255, 255, 255, (int)titleAlpha));
+            spriteBatch.DrawString(GameScreen.Font18pt, "(C) 1995 Sample Songs Co. (BMI)", howeverPos, new Microsoft.Xna.Framework.Color(255, 255, 255, (int)titleAlpha));
+            spriteBatch.DrawString(GameScreen.Font18pt, "(P) 1995 Example Audio Ltd.", recordPos, new Microsoft.Xna.Framework.Color(255, 255, 255, (int)titleAlpha));
+            spriteBatch.Draw(bButtonTexture, bButtonRec, Microsoft.Xna.Framework.Color.White);
+            spriteBatch.DrawString(GameScreen.Font14pt, "Back", backPos, Microsoft.Xna.Framework.Color.White);
             spriteBatch.End();
         }
 

@@ -1,15 +1,12 @@
 using Integrity;
 using Integrity.Component;
-using Integrity.GameDevice;
 using Integrity.Screen;
-using Integrity.Sprite;
 using Integrity.Work;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using EldaNor.Collider;
 using EldaNor.Dashboard;
 using EldaNor.Grunt;
 using EldaNor.Player;

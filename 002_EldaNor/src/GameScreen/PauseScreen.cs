@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Integrity.Builder;
 using Integrity.Component;
 using Integrity.Screen;
 using Integrity.Work;
-using EldaNor.StaticData;
-using Integrity.Sound;
 
 namespace EldaNor.GameScreen
 {

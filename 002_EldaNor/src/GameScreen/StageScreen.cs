@@ -3,18 +3,14 @@ using System.Threading;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Storage;
 
 using Integrity.Screen;
 using Integrity.Work;
-using Integrity.Model;
 using Integrity.Component;
-using Integrity.Input;
 
 using EldaNor.Stage;
 using EldaNor.Grunt;
 using EldaNor.Player;
-using EldaNor.Berserk;
 
 
 namespace EldaNor.GameScreen
@@ -137,7 +133,7 @@ namespace EldaNor.GameScreen
         public override void Draw()
         {
             base.Draw();
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
             spriteBatch.Draw(backGround, backgroundRec, Color.White);
 
             // The spinner advances 0.02 rad for each Draw call, so its speed follows the frame

@@ -4,10 +4,7 @@ using Microsoft.Xna.Framework.Input;
 using Integrity.Screen;
 using Integrity.Component;
 using Integrity.Work;
-using EldaNor.Trigger;
 using EldaNor.Player;
-using EldaNor.Quest;
-using EldaNor.Walls;
 
 namespace EldaNor.GameScreen
 {

@@ -363,11 +363,11 @@ namespace EldaNor.GameScreen {
 
 			// SpriteBatch turns depth testing off, so it is turned back on before the 3D
 			// components draw.
-			Game.GraphicsDevice.RenderState.DepthBufferEnable = true;
+			Game.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
 			base.Draw();
 			// Alpha blending is needed so the shadow texture's transparent edges blend over the
 			// floor.
-			Game.GraphicsDevice.RenderState.AlphaBlendEnable = true;
+			Game.GraphicsDevice.BlendState = BlendState.AlphaBlend;
 
 			foreach (ModelMesh mesh in this.shadow.Meshes) {
 				foreach (BasicEffect effect in mesh.Effects) {

@@ -8,14 +8,8 @@ using Integrity.Work;
 
 using Integrity.Utils;
 using Integrity;
-using EldaNor.Level;
-using Integrity.Memento;
 using EldaNor.ParticleSystem;
-using EldaNor.Catalog;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
-using Integrity.Input;
-using EldaNor.GamePlay;
-using Integrity.Descriptor;
 
 namespace EldaNor.GameScreen
 {
@@ -208,25 +202,25 @@ namespace EldaNor.GameScreen
         {
             spriteBatch.Begin();
             // Background is drawn first with its own alpha so particles and titles appear on top.
-            spriteBatch.Draw(titleTexture, Vector2.Zero, new Color(255, 255, 255, backgroundAlpha));
+            spriteBatch.Draw(titleTexture, Vector2.Zero, new Color(255, 255, 255, (int)backgroundAlpha));
             spriteBatch.End();
 
             // Depth testing is switched on for the 3D particle pass, which follows.
-            base.Game.GraphicsDevice.RenderState.DepthBufferEnable = true;
+            base.Game.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
 
             //this worker draws each particle
             base.Draw();
 
             // Blending is enabled so the titles and prompt can fade using their alpha values.
-            base.Game.GraphicsDevice.RenderState.AlphaBlendEnable = true;
+            base.Game.GraphicsDevice.BlendState = BlendState.AlphaBlend;
 
             spriteBatch.Begin();
-            spriteBatch.Draw(gameTitleTexture, titlePos, new Color(255, 255, 255, titleAlpha));
-            spriteBatch.Draw(gameTitleTexture1, titlePos1, new Color(255, 255, 255, titleAlpha));
+            spriteBatch.Draw(gameTitleTexture, titlePos, new Color(255, 255, 255, (int)titleAlpha));
+            spriteBatch.Draw(gameTitleTexture1, titlePos1, new Color(255, 255, 255, (int)titleAlpha));
             // Prompt and button fade with the background, so they appear only after the titles are
             // fully shown.
-            spriteBatch.DrawString(TitleScreen.Font18pt, "Press Start", startButtonPos, new Color(255, 255, 255, backgroundAlpha));
-            spriteBatch.Draw(startButtonTexture, startButtonTexturesRec, new Color(255, 255, 255, backgroundAlpha));
+            spriteBatch.DrawString(TitleScreen.Font18pt, "Press Start", startButtonPos, new Color(255, 255, 255, (int)backgroundAlpha));
+            spriteBatch.Draw(startButtonTexture, startButtonTexturesRec, new Color(255, 255, 255, (int)backgroundAlpha));
             spriteBatch.End();
         }
         #endregion

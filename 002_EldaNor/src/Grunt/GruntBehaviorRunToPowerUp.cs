@@ -1,4 +1,3 @@
-using EldaNor.GameMap;
 namespace EldaNor.Grunt {
     public class GruntBehaviorRunToPowerUp : GruntBehavior {
 

@@ -3,24 +3,12 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Content;
 using Integrity.Screen;
 using Integrity.Avatar;
 using Integrity.Work;
 using Integrity.Component;
-using EldaNor.Data;
-using EldaNor.Physics;
-using EldaNor.Level;
-using EldaNor.GameObject;
-using EldaNor.Bound;
-using EldaNor.EntityLevelUp;
-using EldaNor.Memory;
 using EldaNor.Team;
-using EldaNor.Cross;
-using EldaNor.Prop;
-using EldaNor.Animation;
-using EldaNor.Precalc;
 using EldaNor.Stage;
 
 namespace EldaNor.Player

@@ -8,12 +8,6 @@ using Integrity.Component;
 using Integrity.Screen;
 using Integrity.Work;
 
-using EldaNor.Map;
-using EldaNor.Data;
-using EldaNor.Powerup;
-using EldaNor.Map.Structure;
-using EldaNor.Particle;
-using EldaNor.Game;
 using EldaNor.GameScreen;
 
 namespace EldaNor.Player

@@ -6,13 +6,10 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 
 using Integrity.Avatar;
 using Integrity.Component;
 using Integrity.GameMap;
-using Integrity.Render;
 using Integrity.Screen;
 using Integrity.Utils;
 using Integrity.Work;

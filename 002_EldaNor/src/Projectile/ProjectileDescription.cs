@@ -1,6 +1,5 @@
 using Integrity.Component;
 using EldaNor.Explosion;
-using EldaNor.Utils;
 using Microsoft.Xna.Framework;
 using EldaNor.GameScreen;
 

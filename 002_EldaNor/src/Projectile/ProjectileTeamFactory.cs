@@ -1,5 +1,4 @@
 using EldaNor.CommonDescription;
-using EldaNor.FollowComponent;
 using Integrity.Component;
 using Integrity.Work;
 using Integrity.Screen;

@@ -3,13 +3,8 @@ using Integrity.Work;
 using Integrity.Component;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using EldaNor.Trajectory;
 using EldaNor.ParticleSystem;
-using EldaNor.Schedule;
-using EldaNor.GruntBarracks;
 using EldaNor.Grunt;
-using EldaNor.Braraks;
-using EldaNor.GamePlay;
 
 namespace EldaNor.Projectile
 {

@@ -1,8 +1,5 @@
 using System;
 using Integrity.Component;
-using EldaNor.Precalc;
-using EldaNor.Level;
-using EldaNor.PowerupObject;
 using EldaNor.Team;
 
 namespace EldaNor.Stage

@@ -2,10 +2,8 @@ using Integrity.Component;
 using Integrity.Screen;
 using Integrity.Work;
 
-using EldaNor.PauseMenu;
 using EldaNor.Dashboard;
 using EldaNor.Stage;
-using EldaNor.StageComplete;
 using EldaNor.CommonDescription;
 
 namespace EldaNor.StageExit

@@ -7,7 +7,6 @@ using Integrity.Work;
 using EldaNor.Dashboard;
 using EldaNor.ParticleSystem;
 using EldaNor.Stage;
-using Integrity.Sound;
 using EldaNor.Sound;
 
 namespace EldaNor.StageExit

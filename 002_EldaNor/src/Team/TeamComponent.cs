@@ -1,13 +1,8 @@
 using Integrity.Component;
 using Microsoft.Xna.Framework;
-using Integrity.Mob;
-using Integrity.Collision.Manager;
 using Integrity.Utils;
-using Integrity.TestCase;
-using EldaNor.Avatar;
 using EldaNor.GameScreen;
 using EldaNor.Barracks;
-using Integrity.Enemy;
 
 namespace EldaNor.Team
 {

@@ -2,7 +2,6 @@ using Integrity.Component;
 using Integrity.Work;
 using System.Collections.Generic;
 using EldaNor.CommonDescription;
-using EldaNor.GameSettings;
 
 namespace EldaNor.Turret {
     /// <summary>

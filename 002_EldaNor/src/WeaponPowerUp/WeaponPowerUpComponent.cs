@@ -1,5 +1,4 @@
 using Integrity.Avatar;
-using Integrity.ClientService.overlord.map;
 using Integrity.Component;
 using Integrity.GameMap;
 using Integrity.Screen;
@@ -8,7 +7,6 @@ using Integrity.Utils;
 using Integrity.Work;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Samples.Platform;
 using EldaNor.CommonDescription;
 using EldaNor.Dashboard;
 using EldaNor.Grunt;

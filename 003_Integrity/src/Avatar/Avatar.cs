@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Integrity.Assets;
 using Integrity.GameMap;
 using Integrity.Utils;
 using Integrity.Screen;

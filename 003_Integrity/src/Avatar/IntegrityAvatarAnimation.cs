@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 
-using Integrity.Assets;
 using Integrity.Component;
 using Integrity.Utils;
 using Integrity.Screen;

@@ -160,7 +160,7 @@ namespace Integrity.Component
             // Culling is refreshed every Draw. Derived Draw methods must call base.Draw first so
             // that InCameraFrustrum is current.
             InCameraFrustrum = false;
-            if (boundingSphere.Intersects(cameraDescription.BoundingFrustrum))
+            if (cameraDescription.BoundingFrustrum.Intersects(boundingSphere))
             {
                 InCameraFrustrum = true;
             }

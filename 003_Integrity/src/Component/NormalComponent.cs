@@ -80,7 +80,7 @@ namespace Integrity.Component
                 boundingSphere.Center = drawWorld.Translation;
 
                 // test to see if this is in the frustrum
-                if (boundingSphere.Intersects(cameraDescription.BoundingFrustrum))
+                if (cameraDescription.BoundingFrustrum.Intersects(boundingSphere))
                 {
                     Matrix m = bones[mesh.ParentBone.Index];
                     Matrix.Multiply(ref m, ref drawWorld, out m);
@@ -95,11 +95,8 @@ namespace Integrity.Component
                         // Empty parts are skipped because a zero primitive draw is not needed.
                         if (modelMeshPart.PrimitiveCount > 0)
                         {
-                            GraphicsDevice.VertexDeclaration = modelMeshPart.VertexDeclaration;
-                            GraphicsDevice.Vertices[0].SetSource(mesh.VertexBuffer,
-                                                                 modelMeshPart.StreamOffset,
-                                                                 modelMeshPart.VertexStride);
-                            GraphicsDevice.Indices = mesh.IndexBuffer;
+                            GraphicsDevice.SetVertexBuffer(modelMeshPart.VertexBuffer, modelMeshPart.VertexOffset);
+                            GraphicsDevice.Indices = modelMeshPart.IndexBuffer;
 
                             Effect effect = modelMeshPart.Effect;
 
@@ -113,19 +110,14 @@ namespace Integrity.Component
                             effect.Parameters["g_vDirectionalLightColor"].SetValue(lightDescription.Color);
                             effect.Parameters["g_vLightAmbient"].SetValue(CommonComponentDescription.AmbientLight);
 
-                            effect.Begin(SaveStateMode.SaveState);
-                            effect.CurrentTechnique.Passes[0].Begin();
-                            GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList,
-                                                              modelMeshPart.BaseVertex, 0, modelMeshPart.NumVertices,
+                            effect.CurrentTechnique.Passes[0].Apply();
+                            GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0,
                                                               modelMeshPart.StartIndex, modelMeshPart.PrimitiveCount);
-                            effect.CurrentTechnique.Passes[0].End();
-                            effect.End();
 
                             // Unbinding the buffers after each part leaves the device clean for
                             // other components.
-                            GraphicsDevice.Vertices[0].SetSource(null, 0, 0);
+                            GraphicsDevice.SetVertexBuffer(null);
                             GraphicsDevice.Indices = null;
-                            GraphicsDevice.VertexDeclaration = null;
                         }
                     }
                 }
@@ -155,12 +147,12 @@ namespace Integrity.Component
                     foreach (ModelMeshPart mmp in mm.MeshParts)
                     {
                         // create a buffer and get the vertex data
-                        int step = mmp.VertexStride;
+                        int step = mmp.VertexBuffer.VertexDeclaration.VertexStride;
                         int size = mmp.NumVertices;
-                        // Reads NumVertices * VertexStride bytes from the start of the shared
-                        // vertex buffer, ignoring StreamOffset.
+                        // Reads NumVertices * VertexStride bytes from the part's first vertex
+                        // (VertexOffset) in its vertex buffer.
                         byte[] buffer = new byte[step * size];
-                        mm.VertexBuffer.GetData(buffer);
+                        mmp.VertexBuffer.GetData(mmp.VertexOffset * step, buffer, 0, buffer.Length);
 
                         // get each vertex
                         for (int i = 0; i < buffer.Length; i += step)

@@ -41,8 +41,8 @@ namespace Integrity.Component
                     e.Parameters["Projection"].SetValue(cameraDescription.Projection);
                     e.Parameters["Texture"].SetValue(Data.Texture);
                 }
-                // SaveState restores device state after the sky so later draws are unaffected.
-                m.Draw(SaveStateMode.SaveState);
+                // Device state is not saved around the draw; later draws set the state they need.
+                m.Draw();
             }
         }
     }

@@ -39,7 +39,7 @@ namespace Integrity.Screen
 
         private bool yAxisInverted;
 
-        private AudioEngine audioEngine;
+        private Integrity.Component.AudioEngine audioEngine;
 
         private Game game;
 
@@ -256,7 +256,7 @@ namespace Integrity.Screen
             // engine.
             if (aed != null)
             {
-                audioEngine = new AudioEngine(g);
+                audioEngine = new Integrity.Component.AudioEngine(g);
                 audioEngine.Initialize(aed);
             }
         }

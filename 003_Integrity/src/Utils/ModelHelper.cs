@@ -34,13 +34,13 @@ namespace Integrity.Utils
             Vector3 minVector = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
             foreach (ModelMeshPart meshPart in mesh.MeshParts)
             {
-                int stride = meshPart.VertexStride;
+                int stride = meshPart.VertexBuffer.VertexDeclaration.VertexStride;
                 int vertCount = meshPart.NumVertices;
 
-                // Reads NumVertices vertices of stride bytes from the start of the mesh buffer,
+                // Reads NumVertices vertices of stride bytes from the part's first vertex (VertexOffset),
                 // with the first 12 bytes of each vertex taken as X, Y and Z floats.
                 byte[] vertexBufferData = new byte[stride * vertCount];
-                mesh.VertexBuffer.GetData<byte>(vertexBufferData);
+                meshPart.VertexBuffer.GetData<byte>(meshPart.VertexOffset * stride, vertexBufferData, 0, vertexBufferData.Length);
 
                 // Stepping by stride visits one vertex per pass; e.g. stride 32 reads positions at
                 // byte offsets 0, 32, 64.

@@ -37,9 +37,9 @@ namespace Integrity.Work
         /// <summary>
         /// These values must stay in the same order as WorkEventPriority; lower is higher priority.
         /// </summary>
-        public const int HIGHEST = 0;
-        public const int ABOVE_NORMAL = 1;
-        public const int NORMAL = 2;
-        public const int BELOW_NORMAL = 3;
+        public const int HIGHEST_PRIORITY = 0;
+        public const int ABOVE_NORMAL_PRIORITY = 1;
+        public const int NORMAL_PRIORITY = 2;
+        public const int BELOW_NORMAL_PRIORITY = 3;
     }
 }

@@ -11,7 +11,7 @@ namespace Integrity.Work
 {
     public class WorkEventAudioEngineUpdate : WorkEvent
     {
-        public AudioEngine Engine;
+        public Microsoft.Xna.Framework.Audio.AudioEngine Engine;
         public List<WorkEventSoundPlay3D> NewSounds;
         public CameraDescription CameraDescription;
         public SoundBank SoundBank;

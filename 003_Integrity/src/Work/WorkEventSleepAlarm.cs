@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Media;
 
 using Integrity.Utils;
-using Integrity.Sound;
 
 namespace Integrity.Work
 {

@@ -160,9 +160,6 @@ namespace Integrity.Work
             // Set process to whatever we entered... processor[processor]
             System.Threading.Thread thread = System.Threading.Thread.CurrentThread;
             WorkEvent request;
-            // Affinity pins the thread to one hardware thread on Xbox 360, which is the only
-            // platform where this call exists.
-            thread.SetProcessorAffinity(new int[] { processor });
             request = null;
             while (!exitFlag)
             {
