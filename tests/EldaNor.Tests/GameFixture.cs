@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using EldaNor.GameScreen;
+using Integrity.Screen;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace EldaNor.Tests
@@ -61,6 +66,39 @@ namespace EldaNor.Tests
                     Thread.Sleep(5);
                 }
             });
+        }
+
+        /// <summary>
+        /// Holds the key down for a few frames and lets it go, as a player does: the key goes into
+        /// the list of pressed keys that the window's key events fill.
+        /// </summary>
+        public void Press(Keys key)
+        {
+            List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Run(() => keys.Add(key));
+            Frames(8);
+            Run(() => keys.Remove(key));
+            Frames(8);
+        }
+
+        /// <summary>
+        /// Runs frames until the current screen is a T (a transition takes a second).
+        /// </summary>
+        public T WaitFor<T>() where T : Screen
+        {
+            for (int i = 0; i < 600 && !(ScreenManager.Instance.CurrentScreen is T); i++)
+                Frames(1);
+            return Assert.IsType<T>(ScreenManager.Instance.CurrentScreen);
+        }
+
+        /// <summary>
+        /// Moves to a new title screen the way the menus move between screens.
+        /// </summary>
+        public TitleScreen ToTitle()
+        {
+            Run(() => ScreenManager.Instance.CurrentScreen =
+                new TransitionScreen(Game, (GameScreen.GameScreen)ScreenManager.Instance.CurrentScreen, new TitleScreen(Game)));
+            return WaitFor<TitleScreen>();
         }
 
         public void Dispose()

@@ -208,6 +208,7 @@ namespace EldaNor.GameScreen {
 			floor = new BasicComponent(Game);
 			floor.Initialize(d);
 			floor.DrawOrder = 100;
+			this.Add(floor);
 
 			// The avatar shadow is lifted 0.01 above the avatar's feet so it does not z-fight with
 			// the floor.
