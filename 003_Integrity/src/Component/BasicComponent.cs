@@ -242,8 +242,7 @@ namespace Integrity.Component
             // bones must have model.Bones.Count entries, as allocated in Initialize.
             model.CopyAbsoluteBoneTransformsTo(bones);
             // Wrap makes texture coordinates outside 0 to 1 repeat the texture.
-            GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-            GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
+            GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
             for (int i = 0; i < model.Meshes.Count; i++)
             {
                 ModelMesh mesh = model.Meshes[i]; // get the actual mesh
