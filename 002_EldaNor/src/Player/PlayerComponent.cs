@@ -76,7 +76,7 @@ namespace EldaNor.Player
 			#region animations
 			behaviorData.Run = new IntegrityAvatarAnimation(g, this, "Run", stateController, true);
 			behaviorData.Run.AvatarUpdate.AddToWorkQueueMethod = behaviorData.AnimationBatch.AddWorkRequest;
-			behaviorData.Walk = new IntegrityAvatarAnimation(g, this, "walk", stateController, true);
+			behaviorData.Walk = new IntegrityAvatarAnimation(g, this, "Walk", stateController, true);
 			behaviorData.Walk.AvatarUpdate.AddToWorkQueueMethod = behaviorData.AnimationBatch.AddWorkRequest;
 			behaviorData.Stand = new IntegrityAvatarAnimation(g, this, "Stand", stateController, false);
 			behaviorData.Stand.AvatarUpdate.AddToWorkQueueMethod = behaviorData.AnimationBatch.AddWorkRequest;
