@@ -42,8 +42,9 @@ namespace Integrity.Work
                     wesp.Emitter.Position = wesp.ComponentDescription.World.Translation;
                     wesp.Listener.Position = CameraDescription.Position;
                     wesp.Listener.Up = CameraDescription.UpVector;
-                    // Forward is not normalized here; it is the raw camera direction vector.
-                    wesp.Listener.Forward = CameraDescription.Target - CameraDescription.Position;
+                    // Forward is normalized: the cue's pan is Up x Forward dotted with the
+                    // direction, and must stay within -1..1.
+                    wesp.Listener.Forward = Vector3.Normalize(CameraDescription.Target - CameraDescription.Position);
                     wesp.Cue.Apply3D(wesp.Listener, wesp.Emitter);
                 }
                 else
@@ -75,7 +76,7 @@ namespace Integrity.Work
                 wesp.Emitter.Position = wesp.ComponentDescription.World.Translation;
                 wesp.Listener.Position = CameraDescription.Position;
                 wesp.Listener.Up = CameraDescription.UpVector;
-                wesp.Listener.Forward = CameraDescription.Target - CameraDescription.Position;
+                wesp.Listener.Forward = Vector3.Normalize(CameraDescription.Target - CameraDescription.Position);
                 // Positioning is applied before Play so the sound starts at the correct spot.
                 wesp.Cue.Apply3D(wesp.Listener, wesp.Emitter);
                 wesp.Cue.Play();
