@@ -269,9 +269,9 @@ namespace EldaNor.Grunt
                     Data.FlushBehavior.NextBehavior = Data.AttackBehavior;
                     Data.CurrentBehavior = Data.FlushBehavior;
                     Data.CurrentBehavior.Reset();
-                    // Only an enemy target updates the shared latest enemy position, keyed by that
-                    // target's team id.
-                    Data.StageService.SetLatestEnemyPosition(((CommonDescription.CommonDescription)target.MapComponentDescription).TeamId, target.MapComponentDescription.World.Translation);
+                    // Only an enemy target updates the shared latest enemy position, keyed by the
+                    // grunt's own team id, the team that should go there.
+                    Data.StageService.SetLatestEnemyPosition(Data.Grunt.GruntDescription.TeamId, target.MapComponentDescription.World.Translation);
                 }
                 else
                 {
@@ -289,7 +289,7 @@ namespace EldaNor.Grunt
                     Data.FlushBehavior.NextBehavior = Data.AttackBehavior;
                     Data.CurrentBehavior = Data.FlushBehavior;
                     Data.CurrentBehavior.Reset();
-                    Data.StageService.SetLatestEnemyPosition(((CommonDescription.CommonDescription)target.MapComponentDescription).TeamId, target.MapComponentDescription.World.Translation);
+                    Data.StageService.SetLatestEnemyPosition(Data.Grunt.GruntDescription.TeamId, target.MapComponentDescription.World.Translation);
                 }
                 else if (spiceTrap != null)
                 {

@@ -212,9 +212,10 @@ namespace EldaNor.Grunt
                     Data.CurrentBehavior = Data.FlushBehavior;
                     Data.CurrentBehavior.Reset();
                     // Only a spotted enemy updates the shared enemy position, which
-                    // FindNewPosition later walks toward. It is keyed by the enemy's own team id.
+                    // FindNewPosition later walks toward. It is keyed by the grunt's own team id,
+                    // the team that should go there.
                     Data.StageService.SetLatestEnemyPosition(
-                        ((CommonDescription.CommonDescription)mcEnemy.MapComponentDescription).TeamId,
+                        Data.Grunt.GruntDescription.TeamId,
                         mcEnemy.MapComponentDescription.World.Translation);
                 }
                 else
@@ -234,7 +235,7 @@ namespace EldaNor.Grunt
                     Data.CurrentBehavior = Data.FlushBehavior;
                     Data.CurrentBehavior.Reset();
                     Data.StageService.SetLatestEnemyPosition(
-                        ((CommonDescription.CommonDescription)mcEnemy.MapComponentDescription).TeamId,
+                        Data.Grunt.GruntDescription.TeamId,
                         mcEnemy.MapComponentDescription.World.Translation);
                 }
                 else if (mcFriend != null)
