@@ -1,4 +1,5 @@
 using EldaNor.GameScreen;
+using EldaNor.Stage;
 using Integrity.Screen;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -72,6 +73,27 @@ namespace EldaNor.Tests
             fixture.Press(Keys.Escape);
 
             fixture.WaitFor<MainMenuScreen>();
+        }
+
+        [Fact]
+        public void TeamSelectionGoesBackOnEscapeAndLoadsTheFirstStageOfTheChosenTeam()
+        {
+            ToMainMenu();
+            fixture.Press(Keys.Enter);
+            fixture.WaitFor<TeamSelectionScreen>();
+            fixture.Press(Keys.Escape);
+            fixture.WaitFor<MainMenuScreen>();
+
+            fixture.Press(Keys.Enter);
+            fixture.WaitFor<TeamSelectionScreen>();
+            fixture.Press(Keys.S);
+            fixture.Press(Keys.Enter);
+            fixture.WaitFor<GamePlayScreen>();
+
+            StageDescription stage = Assert.IsType<StageDescription>(ScreenManager.Instance.GameDescription);
+            Assert.Equal("Matterhorn", stage.LevelName);
+            Assert.Equal(1, stage.StageNumber);
+            Assert.False(stage.PlayerOnSpiceTeam);
         }
     }
 }
