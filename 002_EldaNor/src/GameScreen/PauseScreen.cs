@@ -283,9 +283,6 @@ namespace EldaNor.GameScreen
                 csScreen.Font24pt = Font24pt;
                 csScreen.Init();
                 screenManagerService.CurrentScreen = csScreen;
-                // The B press that closes the sub-screen also reaches this screen, and this flag
-                // stops that press from leaving the pause menu.
-                this.ignoreNextBButton = true;
             }
             else if (menuItemIndex == 3)
             {
@@ -298,6 +295,8 @@ namespace EldaNor.GameScreen
                 vcScreen.Font24pt = Font24pt;
                 vcScreen.Init();
                 screenManagerService.CurrentScreen = vcScreen;
+                // The B press that closes the sub-screen also reaches this screen, and this flag
+                // stops that press from leaving the pause menu.
                 this.ignoreNextBButton = true;
             }
             else if (menuItemIndex == 4)
@@ -312,7 +311,7 @@ namespace EldaNor.GameScreen
                 screen.Font18pt = Font18pt;
                 screen.Font24pt = Font24pt;
                 screen.Init();
-                // ignoreNextBButton is not set here, unlike the other two sub-screens.
+                // ignoreNextBButton is not set here, unlike View Controller.
                 screenManagerService.CurrentScreen = screen;
             }
         }
