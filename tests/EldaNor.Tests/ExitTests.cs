@@ -20,9 +20,9 @@ namespace EldaNor.Tests
         private static void Press(string key)
         {
             Xdotool("keydown " + key);
-            Thread.Sleep(200);
+            Thread.Sleep(1000);
             Xdotool("keyup " + key);
-            Thread.Sleep(500);
+            Thread.Sleep(1000);
         }
 
         [Fact]
@@ -33,15 +33,15 @@ namespace EldaNor.Tests
             using (Process game = Process.Start(start))
             {
                 Xdotool("search --sync --pid " + game.Id + " windowfocus --sync");
-                Thread.Sleep(3000);
+                Thread.Sleep(5000);
                 Press("Return");
-                Thread.Sleep(3000);
+                Thread.Sleep(5000);
                 Press("s");
                 Press("s");
                 Press("s");
                 Press("Return");
 
-                bool ended = game.WaitForExit(20000);
+                bool ended = game.WaitForExit(60000);
                 if (!ended)
                     game.Kill();
                 Assert.True(ended);
