@@ -31,13 +31,7 @@ namespace EldaNor.Tests
             fixture.Press(Keys.Enter);
             fixture.WaitFor<TeamSelectionScreen>();
             fixture.Press(Keys.Enter);
-            GamePlayScreen play = fixture.WaitFor<GamePlayScreen>();
-            // Play's input takes an Enter already held on its first frame for no press, and the
-            // player leaves the barracks a moment later.
-            fixture.Frames(1);
-            for (int i = 0; i < 600 && Service<IPlayerService>() == null; i++)
-                fixture.Frames(1);
-            return play;
+            return fixture.InPlay();
         }
 
         private PauseScreen Pause()
@@ -46,16 +40,11 @@ namespace EldaNor.Tests
             return fixture.WaitFor<PauseScreen>();
         }
 
-        private T Service<T>()
-        {
-            return (T)fixture.Game.Services.GetService(typeof(T));
-        }
-
         [Fact]
         public void StartPausesTheMusicAndReturnOrEscapeResumesPlayInputAndMusic()
         {
             GamePlayScreen play = ToStage();
-            WorkEventPlayerUpdate look = (WorkEventPlayerUpdate)Service<IPlayerService>().IFollowable;
+            WorkEventPlayerUpdate look = (WorkEventPlayerUpdate)fixture.Service<IPlayerService>().IFollowable;
 
             Pause();
             Assert.True(ScreenManager.Instance.BackgroundMusic.IsPaused);
@@ -158,8 +147,8 @@ namespace EldaNor.Tests
         public void DPadLeftOrRightTogglesTheTeamOrder()
         {
             ToStage();
-            IDashboardService dashboard = Service<IDashboardService>();
-            int team = Service<IPlayerService>().PlayerDescription.TeamId;
+            IDashboardService dashboard = fixture.Service<IDashboardService>();
+            int team = fixture.Service<IPlayerService>().PlayerDescription.TeamId;
             bool order = dashboard.GetTeamOrder(team);
 
             PressDPad(new GamePadDPad(ButtonState.Released, ButtonState.Released, ButtonState.Pressed, ButtonState.Released));
@@ -175,7 +164,7 @@ namespace EldaNor.Tests
         /// </summary>
         private void PressDPad(GamePadDPad dPad)
         {
-            Input input = (Input)Service<IInputService>();
+            Input input = (Input)fixture.Service<IInputService>();
             WorkEventInput pad = (WorkEventInput)typeof(Input).GetField("input", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(input);
             WorkEventSyncBatch change = (WorkEventSyncBatch)typeof(Input).GetField("dPadChange", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(input);
             fixture.Run(() =>
@@ -192,7 +181,7 @@ namespace EldaNor.Tests
         /// </summary>
         private float[] Look(Vector2 stick, float seconds)
         {
-            WorkEventPlayerUpdate look = (WorkEventPlayerUpdate)Service<IPlayerService>().IFollowable;
+            WorkEventPlayerUpdate look = (WorkEventPlayerUpdate)fixture.Service<IPlayerService>().IFollowable;
             float[] before = null;
             fixture.Run(() =>
             {
