@@ -143,6 +143,12 @@ namespace EldaNor.Tests
         {
             Run(() =>
             {
+                // A lost stage keeps its play screen for Re-play, which disposes it first.
+                if (ScreenManager.Instance.CurrentScreen is StageLostScreen lost)
+                {
+                    lost.GamePlayScreen.RemoveServices();
+                    lost.GamePlayScreen.Dispose();
+                }
                 ScreenManager.Instance.GameDescription = stage;
                 ScreenManager.Instance.CurrentScreen = new TransitionScreen(Game,
                     (GameScreen.GameScreen)ScreenManager.Instance.CurrentScreen, new StageScreen(Game));

@@ -36,6 +36,14 @@ namespace EldaNor.Tests
             get { return (PlayerComponent)fixture.Service<IPlayerService>(); }
         }
 
+        /// <summary>
+        /// Gives the player enough smell that the enemies cannot end a long test with a faint.
+        /// </summary>
+        private void Sturdy()
+        {
+            fixture.Run(() => Player.PlayerDescription.MaxSmell = Player.PlayerDescription.Smell = 100000);
+        }
+
         private static object Field(object owner, string name)
         {
             return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
@@ -123,6 +131,7 @@ namespace EldaNor.Tests
         public void BarracksSpawnGruntsUntilTheStageIsFullAndNoMore()
         {
             fixture.Play(GameFixture.Matterhorn(2));
+            Sturdy();
             IDashboardService dashboard = fixture.Service<IDashboardService>();
             IStageService stage = fixture.Service<IStageService>();
             Assert.Equal(9, stage.MaxStageMembers);
@@ -142,6 +151,7 @@ namespace EldaNor.Tests
         public void GruntsAndTurretsAtZeroSmellJoinTheOtherTeam()
         {
             fixture.Play(GameFixture.Matterhorn(2));
+            Sturdy();
             IDashboardService dashboard = fixture.Service<IDashboardService>();
             Assert.True(fixture.Until(() => fixture.Components<GruntComponent>().Any(g => g.GruntDescription.TeamId == Skunk), 3000));
             GruntComponent grunt = fixture.Components<GruntComponent>().First(g => g.GruntDescription.TeamId == Skunk);
@@ -160,6 +170,7 @@ namespace EldaNor.Tests
         public void GiftsAppearOverTimeAndChangeThePlayerWhoPicksThemUp()
         {
             fixture.Play(GameFixture.Matterhorn(1));
+            Sturdy();
             PowerUpComponent gift = null;
             Assert.True(fixture.Until(() => (gift = fixture.Components<PowerUpComponent>().FirstOrDefault(g => g.IsDrawable)) != null, 4000));
             PlayerDescription player = Player.PlayerDescription;
