@@ -6,11 +6,13 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using EldaNor.Explosion;
 using EldaNor.GameScreen;
 using EldaNor.Player;
 using EldaNor.Stage;
 using Integrity.Component;
 using Integrity.Screen;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -179,6 +181,38 @@ namespace EldaNor.Tests
             for (int i = 1; i < number; i++)
                 stage.UpdateNextStage("Matterhorn");
             return stage;
+        }
+
+        /// <summary>
+        /// Moves to a new title screen and on to the main menu with Start.
+        /// </summary>
+        public MainMenuScreen ToMainMenu()
+        {
+            ToTitle();
+            Press(Keys.Enter);
+            return WaitFor<MainMenuScreen>();
+        }
+
+        public PlayerComponent Player
+        {
+            get { return (PlayerComponent)Service<IPlayerService>(); }
+        }
+
+        /// <summary>
+        /// Sets off a blast of that team at the position, as a projectile does when it lands, and
+        /// runs the frames it takes to reach what stands within its radius.
+        /// </summary>
+        public void Explode(int team, Vector3 position, float power)
+        {
+            Run(() =>
+            {
+                ExplosionDescription blast = new ExplosionDescription();
+                blast.InitFirstStage(team);
+                blast.Power = power;
+                blast.World.Translation = position;
+                Service<IScreenService>().Add((ExplosionComponent)ExplosionFactory.Instance(Game).New(blast));
+            });
+            Frames(15);
         }
 
         public T Service<T>()

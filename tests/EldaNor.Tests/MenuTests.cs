@@ -18,19 +18,12 @@ namespace EldaNor.Tests
             this.fixture = fixture;
         }
 
-        private MainMenuScreen ToMainMenu()
-        {
-            fixture.ToTitle();
-            fixture.Press(Keys.Enter);
-            return fixture.WaitFor<MainMenuScreen>();
-        }
-
         [Fact]
         public void StartOnTheTitleOpensTheMainMenuForPadOne()
         {
             fixture.Run(() => ScreenManager.Instance.PrimaryPlayerIndex = PlayerIndex.Three);
 
-            ToMainMenu();
+            fixture.ToMainMenu();
 
             Assert.Equal(PlayerIndex.One, ScreenManager.Instance.PrimaryPlayerIndex);
         }
@@ -38,7 +31,7 @@ namespace EldaNor.Tests
         [Fact]
         public void EscapeOnTheMainMenuGoesBackToTheTitle()
         {
-            ToMainMenu();
+            fixture.ToMainMenu();
 
             fixture.Press(Keys.Escape);
 
@@ -48,7 +41,7 @@ namespace EldaNor.Tests
         [Fact]
         public void PurchaseLeavesTheGameInTrialWithItsPurchaseItem()
         {
-            ToMainMenu();
+            fixture.ToMainMenu();
             fixture.Press(Keys.S);
             fixture.Press(Keys.Enter);
             Assert.True(Guide.IsTrialMode);
@@ -62,7 +55,7 @@ namespace EldaNor.Tests
         [Fact]
         public void CreditsGoBackToTheMainMenuOnEscape()
         {
-            ToMainMenu();
+            fixture.ToMainMenu();
             fixture.Press(Keys.S);
             fixture.Press(Keys.S);
             fixture.Press(Keys.W);
@@ -78,7 +71,7 @@ namespace EldaNor.Tests
         [Fact]
         public void TeamSelectionGoesBackOnEscapeAndLoadsTheFirstStageOfTheChosenTeam()
         {
-            ToMainMenu();
+            fixture.ToMainMenu();
             fixture.Press(Keys.Enter);
             fixture.WaitFor<TeamSelectionScreen>();
             fixture.Press(Keys.Escape);

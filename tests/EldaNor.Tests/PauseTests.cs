@@ -25,9 +25,7 @@ namespace EldaNor.Tests
 
         private GamePlayScreen ToStage()
         {
-            fixture.ToTitle();
-            fixture.Press(Keys.Enter);
-            fixture.WaitFor<MainMenuScreen>();
+            fixture.ToMainMenu();
             fixture.Press(Keys.Enter);
             fixture.WaitFor<TeamSelectionScreen>();
             fixture.Press(Keys.Enter);

@@ -1,6 +1,5 @@
 using System.Reflection;
 using EldaNor.Dashboard;
-using EldaNor.Explosion;
 using EldaNor.GameScreen;
 using EldaNor.Player;
 using EldaNor.Stage;
@@ -60,7 +59,7 @@ namespace EldaNor.Tests
             Assert.Same(exit, typeof(DashboardComponent).GetField("stageExitComponent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dashboard));
             // The map reports a contact from its transform batch, on a worker, where the exit's
             // own collision work joins the batch under way; the contact is put there the same way.
-            Contact contact = new Contact { Exit = exit, Player = (PlayerComponent)fixture.Service<IPlayerService>() };
+            Contact contact = new Contact { Exit = exit, Player = fixture.Player };
             fixture.Run(() => fixture.Service<ITransformBatcherService>().TransformBatch.AddWork(contact));
             Assert.True(fixture.Until(() => !(ScreenManager.Instance.CurrentScreen is GamePlayScreen), 300));
         }
@@ -225,15 +224,8 @@ namespace EldaNor.Tests
         /// </summary>
         private void Faint()
         {
-            PlayerComponent player = (PlayerComponent)fixture.Service<IPlayerService>();
-            fixture.Run(() =>
-            {
-                ExplosionDescription blast = new ExplosionDescription();
-                blast.InitFirstStage(Skunk);
-                blast.Power = 1000;
-                blast.World.Translation = player.Position;
-                fixture.Service<IScreenService>().Add((ExplosionComponent)ExplosionFactory.Instance(fixture.Game).New(blast));
-            });
+            PlayerComponent player = fixture.Player;
+            fixture.Explode(Skunk, player.Position, 1000);
             Assert.True(fixture.Until(() => player.PlayerDescription.Smell == 0, 300));
             fixture.WaitFor<StageLostScreen>();
         }

@@ -31,39 +31,17 @@ namespace EldaNor.Tests
             this.fixture = fixture;
         }
 
-        private PlayerComponent Player
-        {
-            get { return (PlayerComponent)fixture.Service<IPlayerService>(); }
-        }
-
         /// <summary>
         /// Gives the player enough smell that the enemies cannot end a long test with a faint.
         /// </summary>
         private void Sturdy()
         {
-            fixture.Run(() => Player.PlayerDescription.MaxSmell = Player.PlayerDescription.Smell = 100000);
+            fixture.Run(() => fixture.Player.PlayerDescription.MaxSmell = fixture.Player.PlayerDescription.Smell = 100000);
         }
 
         private static object Field(object owner, string name)
         {
             return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        /// <summary>
-        /// Sets off a blast of that team at the position, as a projectile does when it lands.
-        /// </summary>
-        private void Explode(int team, Vector3 position, float power)
-        {
-            fixture.Run(() =>
-            {
-                ExplosionDescription blast = new ExplosionDescription();
-                blast.InitFirstStage(team);
-                blast.Power = power;
-                blast.World.Translation = position;
-                ExplosionComponent explosion = (ExplosionComponent)ExplosionFactory.Instance(fixture.Game).New(blast);
-                fixture.Service<IScreenService>().Add(explosion);
-            });
-            fixture.Frames(15);
         }
 
         [Fact]
@@ -81,7 +59,7 @@ namespace EldaNor.Tests
             Assert.Equal("Loading:  Winter Stage 1", Field(loading, "levelString"));
             fixture.InPlay();
 
-            Assert.Equal(Spice, Player.PlayerDescription.TeamId);
+            Assert.Equal(Spice, fixture.Player.PlayerDescription.TeamId);
             Assert.Equal(new[] { Spice, Skunk }, fixture.Components<BarracksComponent>().Select(b => b.BarracksDescription.TeamId).OrderBy(t => t));
             Assert.Equal("Nightwatch", ScreenManager.Instance.BackgroundMusic.Name);
             DashboardComponent dashboard = (DashboardComponent)fixture.Service<IDashboardService>();
@@ -94,9 +72,9 @@ namespace EldaNor.Tests
         {
             fixture.Play(GameFixture.Matterhorn(1));
             DashboardComponent dashboard = (DashboardComponent)fixture.Service<IDashboardService>();
-            Vector3 start = Player.Position;
+            Vector3 start = fixture.Player.Position;
             fixture.Hold(Keys.W, 40);
-            Assert.True(Vector3.Distance(start, Player.Position) > 0.5f);
+            Assert.True(Vector3.Distance(start, fixture.Player.Position) > 0.5f);
 
             bool aimed = false;
             bool thrown = false;
@@ -112,18 +90,18 @@ namespace EldaNor.Tests
         public void BlastsLowerEnemiesSmellAndRaiseAlliesUpToTheMaximumWithinTheirRadius()
         {
             fixture.Play(GameFixture.Matterhorn(1));
-            PlayerDescription player = Player.PlayerDescription;
-            Vector3 here = Player.Position;
+            PlayerDescription player = fixture.Player.PlayerDescription;
+            Vector3 here = fixture.Player.Position;
             // Under a Heal order the allies would heal the player too.
             fixture.Run(() => fixture.Service<IDashboardService>().SetTeamOrder(Spice, false));
 
-            Explode(Skunk, here, 30);
+            fixture.Explode(Skunk, here, 30);
             Assert.Equal(70, player.Smell);
-            Explode(Spice, here, 20);
+            fixture.Explode(Spice, here, 20);
             Assert.Equal(90, player.Smell);
-            Explode(Spice, here, 20);
+            fixture.Explode(Spice, here, 20);
             Assert.Equal(100, player.Smell);
-            Explode(Skunk, here + new Vector3(10, 0, 0), 30);
+            fixture.Explode(Skunk, here + new Vector3(10, 0, 0), 30);
             Assert.Equal(100, player.Smell);
         }
 
@@ -158,9 +136,9 @@ namespace EldaNor.Tests
             TurretComponent turret = fixture.Components<TurretComponent>().First(t => t.TurretDescription.TeamId == Skunk);
             int spice = dashboard.GetTeamCount(Spice);
 
-            Explode(Spice, turret.MapComponentDescription.World.Translation, 1000);
+            fixture.Explode(Spice, turret.MapComponentDescription.World.Translation, 1000);
             Assert.True(fixture.Until(() => turret.TurretDescription.TeamId == Spice, 600));
-            Explode(Spice, grunt.MapComponentDescription.World.Translation, 1000);
+            fixture.Explode(Spice, grunt.MapComponentDescription.World.Translation, 1000);
             Assert.True(fixture.Until(() => grunt.GruntDescription.TeamId == Spice, 600));
 
             Assert.True(dashboard.GetTeamCount(Spice) >= spice + 2);
@@ -173,10 +151,10 @@ namespace EldaNor.Tests
             Sturdy();
             PowerUpComponent gift = null;
             Assert.True(fixture.Until(() => (gift = fixture.Components<PowerUpComponent>().FirstOrDefault(g => g.IsDrawable)) != null, 4000));
-            PlayerDescription player = Player.PlayerDescription;
+            PlayerDescription player = fixture.Player.PlayerDescription;
             float maxSmell = player.MaxSmell, speed = player.Speed, power = player.ProjectileDescription.ExplosionDescription.Power;
 
-            fixture.Run(() => gift.IsAcceptableCellCompanion(null, Player));
+            fixture.Run(() => gift.IsAcceptableCellCompanion(null, fixture.Player));
 
             float multiplier = gift.PowerUpDescription.Multiplier;
             string name = (string)Field(fixture.Service<IDashboardService>(), "powerUpString");
