@@ -26,8 +26,10 @@ namespace EldaNor
 			graphics.PreferredBackBufferWidth = 1280;
 			graphics.PreferredBackBufferHeight = 720;
 			graphics.PreferMultiSampling = true;
-			// MonoGame asks the first device for 32 samples, which few drivers offer; 4 is common.
-			graphics.PreparingDeviceSettings += ( sender, e ) => e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4;
+			// MonoGame asks the first device for 32 samples, which few drivers offer, and Mesa's llvmpipe
+			// (the renderer under Xvfb) now and then crashes drawing multisampled frames, so the back
+			// buffer has one sample.
+			graphics.PreparingDeviceSettings += ( sender, e ) => e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 0;
 			// Gamer services are needed for avatar and profile features on the console.
 			Components.Add( new GamerServicesComponent( this ) );
 			Content.RootDirectory = "Content";
