@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -93,11 +94,10 @@ namespace Integrity.Component
             // different.  Default behavior sets the names
             // only once unless they are all changed.  You cannot
             // change a single texture.
-            if (!prevTextureNames.Equals(BasicComponentDescription.TextureNames))
+            if (!prevTextureNames.SequenceEqual(BasicComponentDescription.TextureNames))
             {
-                // List<string>.Equals compares references, so textures reload only when a
-                // different list instance is supplied. BasicComponentDescription.Copy refills its
-                // existing list, so a Copy alone does not reload them here.
+                // The names are compared one by one with a copy of the last names loaded, since
+                // BasicComponentDescription.Copy refills the same list in place.
                 SetTextureNames(BasicComponentDescription.TextureNames);
             }
 
@@ -153,12 +153,12 @@ namespace Integrity.Component
                 // we'll multiply the points by the world matrix
                 // to acquire the min and max values in world space.
                 Matrix translateMat = BasicComponentDescription.World;
-                // Only rotation and scale are applied. Keeping the translation out leaves
-                // MinOffset and MaxOffset relative to the component's position.
+                // Only rotation and scale are applied, to all eight corners, so a turned model stays
+                // inside the box. Keeping the translation out leaves MinOffset and MaxOffset
+                // relative to the component's position.
                 translateMat.Translation = Vector3.Zero;
-                Vector3 min, max;
-                Vector3.Transform(ref MapComponentDescription.BoundingBox.Min, ref translateMat, out min);
-                Vector3.Transform(ref MapComponentDescription.BoundingBox.Max, ref translateMat, out max);
+                BoundingBox turned = BoundingBox.CreateFromPoints(Array.ConvertAll(MapComponentDescription.BoundingBox.GetCorners(), corner => Vector3.Transform(corner, translateMat)));
+                Vector3 min = turned.Min, max = turned.Max;
                 // Set the bounding box min and max to the transformed values.
                 MapComponentDescription.BoundingBox.Min = min;
                 MapComponentDescription.BoundingBox.Max = max;
@@ -167,9 +167,8 @@ namespace Integrity.Component
                 // what the initial transformation looks like.
                 if (min.X > max.X)
                 {
-                    // A mirroring or rotating World can swap the corners on an axis. Example: with
-                    // an X scale of -2, Min.X -1 becomes 2 and Max.X 1 becomes -2, and the swap
-                    // restores Min.X -2 and Max.X 2.
+                    // With the box made from all eight turned corners, Min is never above Max, so
+                    // this swap does not run.
                     MapComponentDescription.BoundingBox.Min.X = max.X;
                     MapComponentDescription.BoundingBox.Max.X = min.X;
                 }
@@ -205,8 +204,9 @@ namespace Integrity.Component
                 // ContentManager.Load caches by asset name, so repeated names share one Texture2D.
                 textures.Add(Game.Content.Load<Texture2D>(names[i]));
             }
-            // Update the previous list of texture names.
-            prevTextureNames = names;
+            // Update the previous list of texture names with a copy, so later edits to names
+            // are seen as a change.
+            prevTextureNames = new List<string>(names);
         }
         /// <summary>
         /// Sets a particular texture at the given index.
@@ -300,11 +300,9 @@ namespace Integrity.Component
                 for (int i = 0; i < bbs.Count; i++)
                 {
                     BoundingBox bb = bbs[i];
-                    // Only the world translation is applied, so each piece box is shifted but not
-                    // rotated or scaled. Example: Min (0,0,0) with translation (5,0,2) becomes
-                    // (5,0,2).
-                    bb.Min = Vector3.Transform(bb.Min, Matrix.CreateTranslation(MapComponentDescription.World.Translation));
-                    bb.Max = Vector3.Transform(bb.Max, Matrix.CreateTranslation(MapComponentDescription.World.Translation));
+                    // The whole world matrix is applied to the piece's corners, so each piece box is
+                    // turned, scaled and shifted as the main box is.
+                    bb = BoundingBox.CreateFromPoints(Array.ConvertAll(bb.GetCorners(), corner => Vector3.Transform(corner, MapComponentDescription.World)));
 
                     // Intersects overwrites ret. Any overlapping piece rejects the pair, and no
                     // overlap accepts it even though the base test failed.

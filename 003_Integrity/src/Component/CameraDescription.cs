@@ -91,9 +91,9 @@ namespace Integrity.Component
             NearPlainDistance = cameraDescription.NearPlainDistance;
             FarPlainDistance = cameraDescription.FarPlainDistance;
             Projection = cameraDescription.Projection;
-            // This copies the frustum reference, so both descriptions share one BoundingFrustum
-            // object.
-            BoundingFrustrum = cameraDescription.BoundingFrustrum;
+            // Only the frustum's matrix is copied, so each description keeps its own
+            // BoundingFrustum object.
+            BoundingFrustrum.Matrix = cameraDescription.BoundingFrustrum.Matrix;
         }
     }
 }

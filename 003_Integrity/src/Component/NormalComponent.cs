@@ -49,10 +49,10 @@ namespace Integrity.Component
             // set up bone transforms to load cache
             // this initialize can be called multiply times with different models,
             // and we save on garbage by keeping our bones cached between intializations 
-            // (we assume the number of bones stays the same). If we leave this out
+            // (a new array only when a model has more bones). If we leave this out
             // specific bones posistions are lost since we load our models from the
             // resethole which is not nessecarily transformed the same as when it begins
-            if (bones == null)
+            if (bones == null || bones.Length < model.Bones.Count)
             {
                 bones = new Matrix[model.Bones.Count];
             }
@@ -74,10 +74,9 @@ namespace Integrity.Component
             for (int i = 0; i < model.Meshes.Count; i++)
             {
                 ModelMesh mesh = model.Meshes[i];
-                // The sphere takes the mesh radius but is centered on the world translation,
-                // ignoring the mesh's own center offset.
-                boundingSphere.Radius = mesh.BoundingSphere.Radius;
-                boundingSphere.Center = drawWorld.Translation;
+                // The mesh's own sphere is moved, turned and scaled by its bone and the world
+                // matrix.
+                boundingSphere = mesh.BoundingSphere.Transform(bones[mesh.ParentBone.Index] * drawWorld);
 
                 // test to see if this is in the frustrum
                 if (cameraDescription.BoundingFrustrum.Intersects(boundingSphere))

@@ -71,7 +71,7 @@ namespace Integrity.GameMap
         public int Weight { get { return weight; } }
         ///<summary> Get local X</summary>
         ///<returns> Returns X index</returns>
-        public int X { get { return hashCode >> 20; } }
+        public int X { get { return (hashCode >> 20) & 0xFFF; } }
         ///<summary> Get local Y</summary>
         ///<returns> Returns Y index </returns>
         public int Y {get { return (hashCode >> 12) & 0xFF; } }
@@ -146,8 +146,8 @@ namespace Integrity.GameMap
         public void SetCellIndex(int x, int y, int z)
         {
             // Example: (1,2,3) packs to (1<<20)|(2<<12)|3 = 1048576 + 8192 + 3 = 1056771. X is not
-            // masked, so an X above 4095 shifts into the sign bit and reads back wrongly through
-            // X.
+            // masked: from 2048 it reaches the sign bit, which the X getter masks off, and an X
+            // above 4095 does not fit and reads back wrongly through X.
             hashCode = x << 20;
             int a = y << 12;
             // Masking keeps Y to 8 bits, so a Y of 256 packs as 0 and cannot spill into the X

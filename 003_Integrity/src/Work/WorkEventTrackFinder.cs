@@ -67,6 +67,9 @@ namespace Integrity.Work
             private static int FACTORY_COUNT = 4;
             private static Queue<PathCandidateFactory> freeFactories =
                  new Queue<PathCandidateFactory>(FACTORY_COUNT);
+            // The lock has an object of its own, since the pool's queue is replaced when it runs
+            // out.
+            private static readonly object freeFactoriesLock = new object();
 
             public static PathCandidateFactory NewFactory()
             {
@@ -74,7 +77,7 @@ namespace Integrity.Work
 
                 // The pool is refilled in batches of FACTORY_COUNT. Every factory pre-allocates
                 // CACHE_SIZE (8000) candidates and 8000 cells.
-                lock (freeFactories)
+                lock (freeFactoriesLock)
                 {
                     if (freeFactories.Count == 0)
                     {
@@ -96,7 +99,7 @@ namespace Integrity.Work
                 // Candidates go back before the factory goes back under the lock, so another
                 // search never gets a factory that still has candidates out.
                 pcf.FreeAllPathCandidates();
-                lock (freeFactories)
+                lock (freeFactoriesLock)
                 {
                     freeFactories.Enqueue(pcf);
                 }
@@ -301,8 +304,10 @@ namespace Integrity.Work
             PathCandidateFactory.FreeFactory(pathCandidateFactory);
 
             // Graph cleanup
-            // 1. Let's clean up the pathCandidates
+            // 1. Let's clean up the pathCandidates, and the last expansion's, which the next
+            // search would otherwise check for its destination
             pathCandidates.Clear();
+            newPathCandidates.Clear();
 
             base.Execute();
         }
@@ -423,8 +428,8 @@ namespace Integrity.Work
             AddAdjacentCell(pathCandidate, 0, 0, 1);
             AddAdjacentCell(pathCandidate, 0, 0, -1);
 
-            // The first expansion adds through AddToSortedList, so this Sort also fixes any wrong
-            // ordering it left behind.
+            // The first expansion adds through AddToSortedList, so the list is already in order
+            // when it is sorted here.
             pathCandidates.Sort();
 
             CalculateTrack(destinationCell);
@@ -466,7 +471,7 @@ namespace Integrity.Work
                 }
 
                 // The best node is expanded before it is removed. The new nodes can still be
-                // inserted at index 0, ahead of it.
+                // inserted at index 0, ahead of it, so it is removed by reference.
                 AddAdjacentCell(tempPathCandidate, 1, 0, 0);
                 AddAdjacentCell(tempPathCandidate, -1, 0, 0);
                 AddAdjacentCell(tempPathCandidate, 0, 0, 1);
@@ -474,7 +479,7 @@ namespace Integrity.Work
 
                 // This is the only part of the loop that can modify pathCandidates, so
                 // no worries
-                pathCandidates.RemoveAt(0);
+                pathCandidates.Remove(tempPathCandidate);
             }
         }
 
@@ -494,8 +499,8 @@ namespace Integrity.Work
 
                 pc = pc.PreviousPathCandidate;
 
-                // Guards against a parent chain longer than the open list by stopping early.
-                if (track.Count > pathCandidates.Count)
+                // Guards against a parent chain longer than the cells visited by stopping early.
+                if (track.Count > visitedCells.Count)
                     return;
             }
         }
@@ -549,16 +554,17 @@ namespace Integrity.Work
         }
 
         /// <summary>
-        /// A binary search for where to insert. Equal costs can go anywhere among the equal run.
+        /// A binary search for where to insert, with right exclusive. Equal costs can go anywhere
+        /// among the equal run.
         /// </summary>
         private void AddToSortedList(PathCandidate pc, List<PathCandidate> pathCandidates)
         {
             bool added = false;
             int left = 0;
-            int right = pathCandidates.Count - 1;
+            int right = pathCandidates.Count;
             int mid = 0;
 
-            // With 0 or 1 items the node is inserted at index 0, whatever its cost.
+            // An empty list takes the node at index 0; a node costlier than all is appended.
             if (right > 0)
             {
                 while (!added)

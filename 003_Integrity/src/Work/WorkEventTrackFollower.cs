@@ -85,11 +85,13 @@ namespace Integrity.Work
                 float distanceToTravel = Speed * (float)this.GameTime.ElapsedGameTime.TotalSeconds;
 
                 // Third, identify the new previous way point.
+                int startWayPointIndex = previousWayPointIndex;
                 float localDistance = IdentifyNewPreviousWayPoint(this.CurrentPosition, distanceToTravel);
 
-                // Lastly, find the new position.
+                // Lastly, find the new position, going on from the last way point passed.
+                Vector3 point1 = previousWayPointIndex < startWayPointIndex ? track[previousWayPointIndex] : this.CurrentPosition;
                 Vector3 point2 = track[previousWayPointIndex-1];
-                FindNewPosition(ref this.CurrentPosition, ref point2, localDistance);                
+                FindNewPosition(ref point1, ref point2, localDistance);                
             }
             base.Execute();
         }
