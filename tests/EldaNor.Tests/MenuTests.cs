@@ -1,5 +1,7 @@
+using System.Reflection;
 using EldaNor.GameScreen;
 using EldaNor.Stage;
+using Integrity.Component;
 using Integrity.Screen;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -73,7 +75,8 @@ namespace EldaNor.Tests
         {
             fixture.ToMainMenu();
             fixture.Press(Keys.Enter);
-            fixture.WaitFor<TeamSelectionScreen>();
+            TeamSelectionScreen teams = fixture.WaitFor<TeamSelectionScreen>();
+            Assert.Contains(typeof(TeamSelectionScreen).GetField("floor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(teams), fixture.Components<BasicComponent>());
             fixture.Press(Keys.Escape);
             fixture.WaitFor<MainMenuScreen>();
 

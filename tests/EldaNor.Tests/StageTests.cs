@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using EldaNor.Barracks;
 using EldaNor.Dashboard;
 using EldaNor.Explosion;
@@ -12,6 +13,7 @@ using EldaNor.Stage;
 using EldaNor.Turret;
 using Integrity.Component;
 using Integrity.Screen;
+using Integrity.Work;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -44,20 +46,49 @@ namespace EldaNor.Tests
             return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
+        /// <summary>
+        /// Work that keeps a normal-priority worker until the gate opens.
+        /// </summary>
+        private sealed class Hold : WorkEvent
+        {
+            public ManualResetEventSlim Gate;
+
+            public override void Execute()
+            {
+                Gate.Wait();
+            }
+        }
+
         [Fact]
         public void TheLoadingScreenBuildsTheFirstStageFromItsLevelAndFadesIntoPlay()
         {
             fixture.ToTitle();
-            fixture.Run(() =>
+            // The four normal-priority workers are held, so the stage stays loading while it is
+            // looked at.
+            using (ManualResetEventSlim gate = new ManualResetEventSlim())
             {
-                ScreenManager.Instance.GameDescription = GameFixture.Matterhorn(1);
-                ScreenManager.Instance.CurrentScreen = new TransitionScreen(fixture.Game,
-                    (GameScreen.GameScreen)ScreenManager.Instance.CurrentScreen, new StageScreen(fixture.Game));
-            });
-            StageScreen loading = fixture.WaitFor<StageScreen>();
-            fixture.Frames(2);
-            Assert.Equal("Loading:  Winter Stage 1", Field(loading, "levelString"));
-            fixture.InPlay();
+                try
+                {
+                    for (int i = 0; i < 4; i++)
+                        Worker.AddNormal(new Hold { Gate = gate });
+                    fixture.Run(() =>
+                    {
+                        ScreenManager.Instance.GameDescription = GameFixture.Matterhorn(1);
+                        ScreenManager.Instance.CurrentScreen = new TransitionScreen(fixture.Game,
+                            (GameScreen.GameScreen)ScreenManager.Instance.CurrentScreen, new StageScreen(fixture.Game));
+                    });
+                    StageScreen loading = fixture.WaitFor<StageScreen>();
+                    fixture.Frames(2);
+                    Assert.Equal("Loading:  Winter Stage 1", Field(loading, "levelString"));
+                    // The loading screen keeps its own services until the stage is loaded.
+                    Assert.Same(loading, fixture.Service<IScreenService>());
+                }
+                finally
+                {
+                    gate.Set();
+                }
+                fixture.InPlay();
+            }
 
             Assert.Equal(Spice, fixture.Player.PlayerDescription.TeamId);
             Assert.Equal(new[] { Spice, Skunk }, fixture.Components<BarracksComponent>().Select(b => b.BarracksDescription.TeamId).OrderBy(t => t));
@@ -72,6 +103,28 @@ namespace EldaNor.Tests
         {
             fixture.Play(GameFixture.Matterhorn(1));
             DashboardComponent dashboard = (DashboardComponent)fixture.Service<IDashboardService>();
+
+            // Looking up does not shorten a step on the ground. The move is run while paused, so
+            // no worker moves the player meanwhile.
+            fixture.Press(Keys.Enter);
+            fixture.WaitFor<PauseScreen>();
+            WorkEventPlayerUpdate look = (WorkEventPlayerUpdate)fixture.Player.IFollowable;
+            float step = 0;
+            fixture.Run(() =>
+            {
+                look.TargetAngleY = 0.6f;
+                look.ElapsedTime = 0;
+                look.Execute();
+                Vector3 from = look.NewPosition;
+                look.InputMovementPosition = new Vector2(0, 1);
+                look.ElapsedTime = 0.02f;
+                look.Execute();
+                step = Vector3.Distance(from, look.NewPosition);
+            });
+            Assert.Equal(look.MovementSpeed * 0.02f, step, 3);
+            fixture.Press(Keys.Escape);
+            fixture.WaitFor<GamePlayScreen>();
+
             Vector3 start = fixture.Player.Position;
             fixture.Hold(Keys.W, 40);
             Assert.True(Vector3.Distance(start, fixture.Player.Position) > 0.5f);

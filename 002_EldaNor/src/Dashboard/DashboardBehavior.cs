@@ -15,7 +15,7 @@ namespace EldaNor.Dashboard {
 			this.Data.DPad.StateEntity.State = WorkState.IDLE_STATE;
 			// Left and Right both toggle the player's team order.
 			GamePadDPad dp = this.Data.InputService.DPad;
-			if (dp.Left == ButtonState.Pressed || this.Data.InputService.DPad.Right == ButtonState.Pressed) {
+			if (this.Data.PlayerService != null && (dp.Left == ButtonState.Pressed || this.Data.InputService.DPad.Right == ButtonState.Pressed)) {
 				// The sound depends on the order before the toggle: true plays fight, false plays
 				// heal.
 				if (this.Data.Dashboard.GetTeamOrder(this.Data.PlayerService.PlayerDescription.TeamId)) {
@@ -24,7 +24,6 @@ namespace EldaNor.Dashboard {
 				else {
 					this.Data.HealSound.AddToQueue();
 				}
-				// The null check comes after PlayerService has already been dereferenced above.
 				if (this.Data.PlayerService != null) {
 					this.Data.Dashboard.SetTeamOrder(this.Data.PlayerService.PlayerDescription.TeamId, !this.Data.Dashboard.GetTeamOrder(this.Data.PlayerService.PlayerDescription.TeamId));	
 				}

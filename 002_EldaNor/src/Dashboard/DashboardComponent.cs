@@ -246,6 +246,7 @@ namespace EldaNor.Dashboard
         public override void Dispose()
         {
             base.Dispose();
+            spriteBatch.Dispose();
             Game.Services.RemoveService(typeof(IDashboardService));
         }
 

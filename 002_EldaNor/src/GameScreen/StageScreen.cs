@@ -51,9 +51,9 @@ namespace EldaNor.GameScreen
             backgroundRec.Height = 720;
 
             this.loadSpinner = g.Content.Load<Texture2D>("LoadSpinner");
-            // The spinner is drawn at a 0.25 scale, so a quarter of its width is used when
-            // centring it on x = 640.
-            loadSpinnerPos.X = 640 - (this.loadSpinner.Width / 4) / 2;
+            // The spinner is drawn at a 0.25 scale about its centre (the origin below), so its
+            // centre is placed on x = 640.
+            loadSpinnerPos.X = 640;
             loadSpinnerPos.Y = g.GraphicsDevice.Viewport.TitleSafeArea.Bottom 
                 - (this.loadSpinner.Height / 2) / 4;
             loadSpinnerOrigin.X = this.loadSpinner.Width / 2;
@@ -99,9 +99,6 @@ namespace EldaNor.GameScreen
             {
                 load = new WorkEventLoad();
                 load.gps = new GamePlayScreen(Game);
-                // Constructing the transition removes and disposes this screen's services straight
-                // away.
-                load.ts = new TransitionScreen(this.Game, this, this.load.gps);
                 load.AddToWorkQueueMethod = Worker.AddNormal;
                 load.Game = Game;
                 load.Description = stageDescription;
@@ -115,8 +112,10 @@ namespace EldaNor.GameScreen
             {
 
             
-                // Polled each update; once the load completes, the stage is added to the gameplay
-                // screen and the transition becomes current.
+                // Polled each update; once the load completes, the transition is built (it removes
+                // and disposes this screen's services and adds the gameplay screen's), the stage is
+                // added to the gameplay screen and the transition becomes current.
+                load.ts = new TransitionScreen(this.Game, this, this.load.gps);
                 load.Component.AddToScreen(load.gps);
                 IScreenManagerService screenManagerServcie = (IScreenManagerService)Game.Services.GetService(typeof(IScreenManagerService));
                 screenManagerServcie.CurrentScreen = load.ts;

@@ -87,7 +87,7 @@ namespace EldaNor.GameScreen
             else if (drawTime < 2*this.halfWayTime)
             {
                 this.halfWay = true;
-                this.alphaValue = 255 - (int)(drawTime/(2*this.halfWayTime)*255);
+                this.alphaValue = 255 - (int)((drawTime - this.halfWayTime)/this.halfWayTime*255);
             }
             else
             {

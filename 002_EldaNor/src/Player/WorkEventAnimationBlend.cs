@@ -27,8 +27,8 @@ namespace EldaNor.Player
         {
             //Need to wait for the avatar to load
             while (!avatarRenderer.IsLoaded);
-            //Create the indices array
-            influenceBones = new int[25];
+            //Create the indices array, large enough for every bone of the skeleton
+            influenceBones = new int[avatarRenderer.ParentBones.Count];
             //Find Influenced Bones to be affected on walking and jumping
             FindInfluencedBones(AvatarBone.Sternum, avatarRenderer.ParentBones);
         }
@@ -63,17 +63,16 @@ namespace EldaNor.Player
             //iterate through all the bones
             while (currentBone < parentBones.Count)
             {
-                // Unfilled slots are zero, so a bone whose parent index is 0 also matches; the
-                // array has 25 slots and a run past that throws IndexOutOfRange.
-                if (influenceBones.Contains(parentBones[currentBone]))
+                // Only the slots filled so far are searched, so the unfilled zeros match nothing.
+                if (influenceBones.Take(currentSpot).Contains(parentBones[currentBone]))
                 {
-                    // Slots never reached stay 0, so Execute also copies bone 0 from the
-                    // upper-body animation.
                     influenceBones[currentSpot] = currentBone;
                     currentSpot++;
                 }
                 currentBone++;
             }
+            // The array is cut to the bones found, so Execute copies no unfilled slot (bone 0).
+            System.Array.Resize(ref influenceBones, currentSpot);
         }
     }
 }

@@ -94,7 +94,7 @@ namespace EldaNor.Player
             originReference.Z = InputMovementPosition.Y * MovementSpeed * ElapsedTime;
             
             // Movement is rotated by last frame's yaw matrix (tempMatrix1 from the previous
-            // Execute), so the stick moves relative to where the camera faced.
+            // Execute), so the stick moves relative to where the camera faced, whatever its pitch.
             Vector3.Transform(ref originReference, ref tempMatrix1, out originReference);
             NewPosition += originReference;
             // The player is kept on the ground plane; any vertical drift from the transform is
@@ -130,11 +130,11 @@ namespace EldaNor.Player
             
             Matrix.CreateRotationY(TargetAngleX, out tempMatrix1);
             
-            // Pitch about the right vector is applied first, then yaw; tempMatrix1 keeps this
-            // combined result for next frame's movement.
-            Matrix.Multiply(ref tempMatrix2, ref tempMatrix1, out tempMatrix1);
+            // Pitch about the right vector is applied first, then yaw, for the look target only;
+            // tempMatrix1 keeps the yaw alone for next frame's movement.
+            Matrix.Multiply(ref tempMatrix2, ref tempMatrix1, out tempMatrix2);
             
-            Vector3.Transform(ref TargetOffset, ref tempMatrix1, out quadNewTargetPosition);
+            Vector3.Transform(ref TargetOffset, ref tempMatrix2, out quadNewTargetPosition);
             
             NewTargetPosition = NewPosition + quadNewTargetPosition;
         }

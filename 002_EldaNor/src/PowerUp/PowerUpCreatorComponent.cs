@@ -62,8 +62,9 @@ namespace EldaNor.PowerUp
         {
             base.Initialize(d);
 
-            // Resets the sleep so that a reused component begins idle.
+            // Resets the sleep and the stack so that a reused component begins idle and empty.
             sleep.StateEntity.State = WorkState.IDLE_STATE;
+            powerUpComponents.Clear();
 
             sleepManagerService = (ISleepManagerService)Game.Services.GetService(typeof(ISleepManagerService));
             screenService = (IScreenService)Game.Services.GetService(typeof(IScreenService));

@@ -53,12 +53,13 @@ namespace EldaNor.Projectile
             pd.ModelName = "Triangle";
             skunkFactory3 = new ProjectileTeamFactory(g, pd);
 
-            // Only the texture is reset here; the team id and explosion type keep their last
-            // values until set again below.
+            // The spice pools take the spice team and texture, each with its own explosion type.
+            pd.TeamId = CommonDescription.CommonDescription.TEAM_SPICE;
             pd.TextureNames.Clear();
             pd.TextureNames.Add("ProjectileSpice");
 
 
+            pd.ExplosionDescription.TypeId = CommonDescription.CommonDescription.TYPE_EXPLOSION_2;
             pd.ModelName = "SphereMedium";
             spiceFactory2 = new ProjectileTeamFactory(g, pd);
             pd.ModelName = "Sphere";

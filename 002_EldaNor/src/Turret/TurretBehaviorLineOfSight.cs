@@ -78,10 +78,10 @@ namespace EldaNor.Turret
                 }
             }
 
-            //Get the team order status, if your team is ordered to attack, by clicking on an enemy turret, then shoot enemies always,
-            //otherwise defend your own
+            //Get the team order status: true is a Heal order (help friendlies first), false a Fight order (shoot enemies first),
+            //as the dashboard shows it
             bool teamOrder = Data.DashboardService.GetTeamOrder(Data.Turret.TurretDescription.TeamId);
-            //Your team has been ordered to attack
+            //Your team has been ordered to heal
 
             if (teamOrder)
             {
@@ -90,15 +90,15 @@ namespace EldaNor.Turret
                 //There are enemies, but no friendlies
                 else if (enemyTarget != null)
                 {
-                    // Under an attack order a weak friendly still comes before an enemy.
+                    // Under a heal order a weak friendly comes before an enemy.
                     ShootProjectile(enemyTarget);
                     Data.StageService.SetLatestEnemyPosition(Data.Turret.TurretDescription.TeamId, enemyTarget.MapComponentDescription.World.Translation);
                 }
             }
-            //Defending. Now it is time to see what to do
+            //Fighting. Now it is time to see what to do
             else
             {
-                //The team has not been ordered to attack, there is at least one enemy projectile in range, kill it
+                //The team has been ordered to fight, there is at least one enemy in range, shoot it
                 if (enemyTarget != null)
                 {
                     ShootProjectile(enemyTarget);
