@@ -83,13 +83,12 @@ namespace EldaNor.Tests
             return map;
         }
 
-        private static MapComponent Wall(Map map, Vector3 min, Vector3 max)
+        private static void Wall(Map map, Vector3 min, Vector3 max)
         {
             MapComponent wall = new MapComponent(null);
             wall.MapComponentDescription.Weight = 1000;
             wall.MapComponentDescription.BoundingBox = new BoundingBox(min, max);
             Assert.True(map.Register(wall));
-            return wall;
         }
 
         private static void Place(Map map, MapComponent walker, Vector3 position)
