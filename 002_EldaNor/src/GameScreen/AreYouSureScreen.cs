@@ -44,7 +44,7 @@ namespace EldaNor.GameScreen
 
         private Rectangle windowRec;
 
-        private Vector2 pausePos;
+        private Vector2 questionPos;
 
         private List<String> menuItems;
 
@@ -90,11 +90,11 @@ namespace EldaNor.GameScreen
 
             this.windowRec.Y = centerY - this.windowRec.Height / 2;
 
-            Vector2 pauseSize = this.Font18pt.MeasureString("Are you sure you want to\nexit? All progress will\nbe lost.");
+            Vector2 questionSize = this.Font18pt.MeasureString("Are you sure you want to\nexit? All progress will\nbe lost.");
 
-            this.pausePos.X = centerX - pauseSize.X / 2;
+            this.questionPos.X = centerX - questionSize.X / 2;
 
-            this.pausePos.Y = this.windowRec.Y + 15;
+            this.questionPos.Y = this.windowRec.Y + 15;
 
             this.menuItems = new List<string>();
 
@@ -106,9 +106,9 @@ namespace EldaNor.GameScreen
             // away.
             this.menuItemIndex = 1;
 
-            this.menuPos.X = this.pausePos.X;
+            this.menuPos.X = this.questionPos.X;
 
-            this.menuPos.Y = this.windowRec.Y + pauseSize.Y + 30;
+            this.menuPos.Y = this.windowRec.Y + questionSize.Y + 30;
 
             this.aButtonRec.Width = this.AButtonTexture.Width / 3;
             
@@ -201,7 +201,7 @@ namespace EldaNor.GameScreen
 
             this.spriteBatch.Draw(this.borderTexture, this.windowRec, Color.White);
 
-            this.spriteBatch.DrawString(this.Font18pt, "Are you sure you want to\nexit? All progress will\nbe lost.", this.pausePos, Color.White);
+            this.spriteBatch.DrawString(this.Font18pt, "Are you sure you want to\nexit? All progress will\nbe lost.", this.questionPos, Color.White);
 
             for (int i = 0; i < this.menuItems.Count; i++)
             {

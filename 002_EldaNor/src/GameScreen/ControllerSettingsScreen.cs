@@ -89,7 +89,7 @@ namespace EldaNor.GameScreen
 
         public void Init()
         {            
-            Vector2 v2;
+            Vector2 acceptSize;
             
 
             windowRec.Width = TitleTexture.Width;
@@ -123,10 +123,10 @@ namespace EldaNor.GameScreen
 
             bButtonRec.Width = BButtonTexture.Width / 3;
             bButtonRec.Height = BButtonTexture.Height / 3;
-            v2 = Font14pt.MeasureString("Accept");
+            acceptSize = Font14pt.MeasureString("Accept");
             // The B button begins 15 pixels past the width of the text "Accept" measured after the
             // select label.
-            bButtonRec.X = (int)(selectPos.X + v2.X + 15);
+            bButtonRec.X = (int)(selectPos.X + acceptSize.X + 15);
             bButtonRec.Y = aButtonRec.Y;
 
             backPos.X = bButtonRec.X + bButtonRec.Width + 3;
@@ -168,13 +168,13 @@ namespace EldaNor.GameScreen
             
             
 
-            Input i = new Input(Game);
-            i.Initialize(new IntegrityDescription());
+            Input input = new Input(Game);
+            input.Initialize(new IntegrityDescription());
             // The old service is removed first because the service container holds only one
             // provider per type.
             Game.Services.RemoveService(typeof(IInputService));
-            Game.Services.AddService(typeof(IInputService), i);
-            base.Add(i);
+            Game.Services.AddService(typeof(IInputService), input);
+            base.Add(input);
 
 
             IAudioEngineService audioEngineService = (IAudioEngineService)Game.Services.GetService(typeof(IAudioEngineService));
@@ -219,9 +219,9 @@ namespace EldaNor.GameScreen
         {
             base.Draw();
 
-            float tempY;
+            float menuY;
             
-            tempY = menuPos.Y;
+            menuY = menuPos.Y;
             spriteBatch.Begin();
             spriteBatch.Draw(shadowTexture, windowRec, Color.White);
             spriteBatch.Draw(borderTexture, windowRec, Color.White);
@@ -232,13 +232,13 @@ namespace EldaNor.GameScreen
             {
                 if (i == menuItemIndex)
                 {
-                    spriteBatch.DrawString(Font18pt, menuItems[i], new Vector2(menuPos.X, tempY), Color.White);
+                    spriteBatch.DrawString(Font18pt, menuItems[i], new Vector2(menuPos.X, menuY), Color.White);
                 }
                 else
                 {
-                    spriteBatch.DrawString(Font18pt, menuItems[i], new Vector2(menuPos.X, tempY), Color.Gray);
+                    spriteBatch.DrawString(Font18pt, menuItems[i], new Vector2(menuPos.X, menuY), Color.Gray);
                 }
-                tempY += 50;
+                menuY += 50;
             }
 
             // The value for the selected row is drawn white and the others gray; while Exit is

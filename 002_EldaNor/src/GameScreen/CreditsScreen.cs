@@ -40,33 +40,33 @@ namespace EldaNor.GameScreen {
             // measured width.
             int x = (g.GraphicsDevice.Viewport.X + g.GraphicsDevice.Viewport.Width) / 2;            
             Vector2 v = GameScreen.Font18pt.MeasureString("Programmer");
-            programmerPos.X = (float)x - v.X / 2;                        
+            programmerPos.X = x - v.X / 2;                        
             programmerPos.Y = g.GraphicsDevice.Viewport.TitleSafeArea.Y + 80;
             v = GameScreen.Font18pt.MeasureString("Jordan Vale");
-            garyPos.X = (float)x - v.X / 2;            
+            garyPos.X = x - v.X / 2;            
             // Each line goes below the previous one by the measured text height plus a gap of 10
             // or 20 pixels.
             garyPos.Y = programmerPos.Y + v.Y + 10;
             v = GameScreen.Font18pt.MeasureString("Music Composed and Performed (Or Improvised) By Alex Morrow");
-            musicPos.X = (float)x - v.X / 2;
+            musicPos.X = x - v.X / 2;
             musicPos.Y = garyPos.Y + 100;
             v = GameScreen.Font18pt.MeasureString("(C) 2010 Sample Songs Co. (BMI)");
-            howeverPos1.X = (float)x - v.X / 2;
+            howeverPos1.X = x - v.X / 2;
             howeverPos1.Y = musicPos.Y + v.Y + 10;
             v = GameScreen.Font18pt.MeasureString("(P) 2010 Example Audio Ltd.");
-            recordPos1.X = (float)x - v.X / 2;
+            recordPos1.X = x - v.X / 2;
             recordPos1.Y = howeverPos1.Y + v.Y + 10;         
             v = GameScreen.Font18pt.MeasureString("Scylla And Charybdis (from the album Sample Band - Sunrise)");
-            syllaPos.X = (float)x - v.X / 2;            
+            syllaPos.X = x - v.X / 2;            
             syllaPos.Y = recordPos1.Y + v.Y + 20;
             v = GameScreen.Font18pt.MeasureString("Composed By Alex Morrow; Performed By him and Casey Dunn");
-            perfPos.X = (float)x - v.X / 2;
+            perfPos.X = x - v.X / 2;
             perfPos.Y = syllaPos.Y + v.Y + 10;
             v = GameScreen.Font18pt.MeasureString("(C) 1995 Sample Songs Co. (BMI)");
-            howeverPos.X = (float)x - v.X / 2;
+            howeverPos.X = x - v.X / 2;
             howeverPos.Y = perfPos.Y + v.Y + 10;
             v = GameScreen.Font18pt.MeasureString("(P) 1995 Example Audio Ltd.");
-            recordPos.X = (float)x - v.X / 2;
+            recordPos.X = x - v.X / 2;
             recordPos.Y = howeverPos.Y + v.Y + 10;
 
             // The button icon is drawn at a third of its texture size, e.g. a 96-pixel texture

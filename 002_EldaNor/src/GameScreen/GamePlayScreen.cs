@@ -11,9 +11,6 @@ namespace EldaNor.GameScreen {
 
         public GamePlayScreen(Microsoft.Xna.Framework.Game g)
             : base(g) {
-            // These lookups are held only in locals, so nothing is kept from them.
-            IScreenManagerService sms = (IScreenManagerService)Game.Services.GetService(typeof(IScreenManagerService));
-            IAudioEngineService aes = (IAudioEngineService)Game.Services.GetService(typeof(IAudioEngineService));
         }
 
         /// <summary>

@@ -579,7 +579,7 @@ namespace EldaNor.GameScreen
                 // Owned tiers from earlier stages can never be toggled or refunded.
                 if (this.rows[this.rowIndex].Entries[this.columnIndex].IsOriginallySelected == false)
                 {
-                    bool isFirstCondition = false;
+                    bool canToggle = false;
 
                     // A tier can only be bought if the tier on its left is held, so tiers are
                     // bought in order.
@@ -591,15 +591,15 @@ namespace EldaNor.GameScreen
 
                         if (leftSelected == true || originalSelected == true)
                         {
-                            isFirstCondition = true;
+                            canToggle = true;
                         }
                     }
                     else
                     {
-                        isFirstCondition = true;
+                        canToggle = true;
                     }
 
-                    if (isFirstCondition == true)
+                    if (canToggle == true)
                     {
                         // A tier whose right neighbour is held can't be toggled. Only the last
                         // held tier can be refunded, so no gap can appear in the row.
@@ -613,12 +613,12 @@ namespace EldaNor.GameScreen
 
                             if (rightSelected == true || originalSelected == true)
                             {
-                                isFirstCondition = false;
+                                canToggle = false;
                             }
                         }
                     }
 
-                    isSelectable = isFirstCondition;
+                    isSelectable = canToggle;
                 }
 
                 if (isSelectable == true)
@@ -647,8 +647,7 @@ namespace EldaNor.GameScreen
         }
 
         /// <summary>
-        /// Only one direction is handled per event, checked in the order up, down, left, right. The
-        /// method names are swapped: Increment moves up or left, Decrement moves down or right.
+        /// Only one direction is handled per event, checked in the order up, down, left, right.
         /// </summary>
         public void DPadComplete()
         {
@@ -656,7 +655,7 @@ namespace EldaNor.GameScreen
             {
                 case ButtonState.Pressed:
 
-                    this.IncrementRowIndex();
+                    this.MoveUp();
                     
                 break;
 
@@ -666,7 +665,7 @@ namespace EldaNor.GameScreen
                     {
                         case ButtonState.Pressed:
 
-                            this.DecrementRowIndex();
+                            this.MoveDown();
                         break;
 
                         case ButtonState.Released:
@@ -675,7 +674,7 @@ namespace EldaNor.GameScreen
                             {
                                 case ButtonState.Pressed:
 
-                                    this.IncrementColumnIndex();
+                                    this.MoveLeft();
 
                                 break;
 
@@ -685,7 +684,7 @@ namespace EldaNor.GameScreen
                                     {
                                         case ButtonState.Pressed:
 
-                                            this.DecrementColumnIndex();
+                                            this.MoveRight();
 
                                         break;
                                     }
@@ -711,7 +710,7 @@ namespace EldaNor.GameScreen
                 {
                     if (this.prevLeftStick.Y <= 0)
                     {
-                        this.IncrementRowIndex();
+                        this.MoveUp();
                     }
                 }
 
@@ -719,7 +718,7 @@ namespace EldaNor.GameScreen
                 {
                     if (this.prevLeftStick.Y >= 0)
                     {
-                        this.DecrementRowIndex();
+                        this.MoveDown();
                     }
                 }
             }
@@ -729,7 +728,7 @@ namespace EldaNor.GameScreen
                 {
                     if (this.prevLeftStick.X <= 0)
                     {
-                        this.DecrementColumnIndex();
+                        this.MoveRight();
                     }
                 }
             
@@ -737,7 +736,7 @@ namespace EldaNor.GameScreen
                 {
                     if (this.prevLeftStick.X >= 0)
                     {
-                        this.IncrementColumnIndex();
+                        this.MoveLeft();
                     }
                 }
             }
@@ -782,7 +781,7 @@ namespace EldaNor.GameScreen
         /// Moves down and wraps from Exit (rows.Count) back to row 0. The column is kept, so the
         /// highlight moves to the same column in the new row.
         /// </summary>
-        private void DecrementRowIndex()
+        private void MoveDown()
         {
             if (this.rowIndex < this.rows.Count)
             {
@@ -809,7 +808,7 @@ namespace EldaNor.GameScreen
         /// Moves up and wraps from row 0 to Exit. Exit has no entries, so highlight changes are
         /// skipped for it.
         /// </summary>
-        private void IncrementRowIndex()
+        private void MoveUp()
         {
             if (this.rowIndex < this.rows.Count)
             {
@@ -835,7 +834,7 @@ namespace EldaNor.GameScreen
         /// Moves right. The limit uses row 0's entry count, which only works while every row has
         /// the same length (9). At the right edge the index is stepped back and no sound plays.
         /// </summary>
-        private void DecrementColumnIndex()
+        private void MoveRight()
         {
             if (this.rowIndex < this.rows.Count)
             {
@@ -858,7 +857,7 @@ namespace EldaNor.GameScreen
         /// <summary>
         /// Moves left and stops at column 0 with no sound.
         /// </summary>
-        private void IncrementColumnIndex()
+        private void MoveLeft()
         {
             if (this.rowIndex < this.rows.Count)
             {

@@ -209,9 +209,9 @@ namespace EldaNor.GameScreen
         {
             this.backSound.AddToQueue();
 
-            TitleScreen ts = new TitleScreen(this.Game);
-            TransitionScreen tis = new TransitionScreen(this.Game, this, ts);
-            this.screenManagerService.CurrentScreen = tis;
+            TitleScreen titleScreen = new TitleScreen(this.Game);
+            TransitionScreen ts = new TransitionScreen(this.Game, this, titleScreen);
+            this.screenManagerService.CurrentScreen = ts;
         }
 
         /// <summary>

@@ -50,12 +50,6 @@ namespace EldaNor.GameScreen
         public void Init()
         {
             Vector2 size;
-            int mWidth,
-                mHeight;
-            // Midpoint of the viewport in each axis, e.g. X 0 and Width 1280 give 640. These
-            // values are not read later in Init.
-            mWidth = (Game.GraphicsDevice.Viewport.X + Game.GraphicsDevice.Viewport.Width) / 2;
-            mHeight = (Game.GraphicsDevice.Viewport.Y + Game.GraphicsDevice.Viewport.Height) / 2;
             windowRec.Width = TitleTexture.Width;
             windowRec.Height = TitleTexture.Height;
             windowRec.X = 0;
@@ -143,7 +137,7 @@ namespace EldaNor.GameScreen
         }
         public override void Draw()
         {
-            float menuIncrement = menuPos.Y;
+            float menuY = menuPos.Y;
 
             base.Draw();
             spriteBatch.Begin();
@@ -157,15 +151,15 @@ namespace EldaNor.GameScreen
             {
                 if (idx == menuItemIndex)
                 {
-                    spriteBatch.DrawString(Font18pt, menuItems[idx], new Vector2(menuPos.X, menuIncrement), Color.White);
+                    spriteBatch.DrawString(Font18pt, menuItems[idx], new Vector2(menuPos.X, menuY), Color.White);
                 }
                 else
                 {
-                    spriteBatch.DrawString(Font18pt, menuItems[idx], new Vector2(menuPos.X, menuIncrement), Color.Gray);
+                    spriteBatch.DrawString(Font18pt, menuItems[idx], new Vector2(menuPos.X, menuY), Color.Gray);
                 }
                 // Each menu row sits 50 pixels below the previous one. Five items span 200 pixels
                 // from menuPos.Y.
-                menuIncrement += 50f;
+                menuY += 50f;
             }
             spriteBatch.Draw(AButtonTexture, aButtonRec, Color.White);
             spriteBatch.DrawString(Font14pt, "Select", selectPos, Color.White);

@@ -23,7 +23,7 @@ namespace EldaNor.GameScreen
         InputListener inputListener;
 
         Rectangle windowRec;
-        Vector2 pausePos;
+        Vector2 titlePos;
         List<string> menuItems;
         int menuItemIndex;
         Vector2 menuPos;
@@ -63,9 +63,9 @@ namespace EldaNor.GameScreen
             windowRec.X = center - (windowRec.Width / 2);
             windowRec.Y = middle - (windowRec.Height / 2);
 
-            var textPColor = Font24pt.MeasureString("Stage Lost");
-            pausePos.X = center - (textPColor.X / 2);
-            pausePos.Y = windowRec.Y + 20;
+            var titleSize = Font24pt.MeasureString("Stage Lost");
+            titlePos.X = center - (titleSize.X / 2);
+            titlePos.Y = windowRec.Y + 20;
 
             menuItems = new List<string>();
             menuItems.Add("Re-play Stage");
@@ -158,7 +158,7 @@ namespace EldaNor.GameScreen
             GamePlayScreen.Draw();
             spriteBatch.Draw(shadowTexture, windowRec, Color.White);
             spriteBatch.Draw(borderTexture, windowRec, Color.White);
-            spriteBatch.DrawString(Font24pt, "Stage Lost", pausePos, Color.White);
+            spriteBatch.DrawString(Font24pt, "Stage Lost", titlePos, Color.White);
             for (int i = 0; i < menuItems.Count; i++)
             {
                 if(i == menuItemIndex)

@@ -117,8 +117,7 @@ namespace EldaNor.GameScreen
                 // added to the gameplay screen and the transition becomes current.
                 load.ts = new TransitionScreen(this.Game, this, this.load.gps);
                 load.Component.AddToScreen(load.gps);
-                IScreenManagerService screenManagerServcie = (IScreenManagerService)Game.Services.GetService(typeof(IScreenManagerService));
-                screenManagerServcie.CurrentScreen = load.ts;
+                screenManagerService.CurrentScreen = load.ts;
 
             }
 
@@ -147,13 +146,13 @@ namespace EldaNor.GameScreen
             if (this.levelString != null)
             {
                 spriteBatch.DrawString(GameScreen.Font24pt, this.levelString,
-                    this.levelStringPos, new Color((byte)255, (byte)255, (byte)255, (byte)this.textAlpha));
+                    this.levelStringPos, new Color((byte)255, (byte)255, (byte)255, this.textAlpha));
             }
 
             if (this.drawController)
             {
                 spriteBatch.Draw(this.controller, Vector2.Zero,
-                    new Color((byte)255, (byte)255, (byte)255, (byte)this.controllerAlpha));
+                    new Color((byte)255, (byte)255, (byte)255, this.controllerAlpha));
 
                 // Capped at 254 so that the byte never wraps back to 0.
                 controllerAlpha++;

@@ -359,7 +359,7 @@ namespace EldaNor.GameScreen {
 			spriteBatch.Begin();
 			// The background is drawn first, with its alpha following backgroundAlpha, so the 3D
 			// scene draws on top of it.
-			spriteBatch.Draw(titleTexture, Vector2.Zero, new Color((byte)255, (byte)255, (byte)255, (byte)backgroundAlpha));
+			spriteBatch.Draw(titleTexture, Vector2.Zero, new Color((byte)255, (byte)255, (byte)255, backgroundAlpha));
 			spriteBatch.End();
 
 			// SpriteBatch turns depth testing off, so it is turned back on before the 3D

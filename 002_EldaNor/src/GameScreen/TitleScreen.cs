@@ -21,20 +21,20 @@ namespace EldaNor.GameScreen
     public class TitleScreen : GameScreen
     {
         Texture2D startButtonTexture;
-        Rectangle startButtonTexturesRec;
+        Rectangle startButtonRec;
         
-        Vector2 startButtonPos;
+        Vector2 pressStartPos;
 
         int centerX; //center of the screen
 
-        WorkEventSoundPlay soundPlay;
+        WorkEventSoundPlay selectSound;
 
-        Vector2 titlePos;  //title "Avatar"    title screen
-        Vector2 titlePos1; //title "Scent Wars" title screen
+        Vector2 avatarTitlePos;  //title "Avatar"    title screen
+        Vector2 scentWarsTitlePos; //title "Scent Wars" title screen
         ParticleManagerComponent pmc;
 
-        Texture2D gameTitleTexture;
-        Texture2D gameTitleTexture1;
+        Texture2D avatarTitleTexture;
+        Texture2D scentWarsTitleTexture;
         ICameraService cameraService;
 
         byte titleAlpha = 0;
@@ -54,30 +54,30 @@ namespace EldaNor.GameScreen
             // Start" text.
             centerX = (g.GraphicsDevice.Viewport.X + g.GraphicsDevice.Viewport.Width) / 2;
 
-            gameTitleTexture = g.Content.Load<Texture2D>("TitleAvatar");
-            gameTitleTexture1 = g.Content.Load<Texture2D>("TitleScentWars");
+            avatarTitleTexture = g.Content.Load<Texture2D>("TitleAvatar");
+            scentWarsTitleTexture = g.Content.Load<Texture2D>("TitleScentWars");
 
             startButtonTexture = g.Content.Load<Texture2D>("xboxControllerStart");
             // Placed 100 pixels above the bottom of the title-safe area so the prompt stays
             // visible on screens that crop edges.
-            startButtonPos.Y = g.GraphicsDevice.Viewport.TitleSafeArea.Y + g.GraphicsDevice.Viewport.TitleSafeArea.Height - 100;
-            Vector2 start = TitleScreen.Font18pt.MeasureString("Press Start");
-            startButtonPos.X = centerX - (start.X / 2);
+            pressStartPos.Y = g.GraphicsDevice.Viewport.TitleSafeArea.Y + g.GraphicsDevice.Viewport.TitleSafeArea.Height - 100;
+            Vector2 pressStartSize = TitleScreen.Font18pt.MeasureString("Press Start");
+            pressStartPos.X = centerX - (pressStartSize.X / 2);
 
             // The button icon is drawn at half its texture size, 10 pixels higher than the text
             // and 5 pixels right of its end.
-            startButtonTexturesRec.Y = (int)startButtonPos.Y-10;
-            startButtonTexturesRec.Width = startButtonTexture.Width / 2;
-            startButtonTexturesRec.X = (int)(startButtonPos.X + start.X + 5);
-            startButtonTexturesRec.Height = startButtonTexture.Height/2;
+            startButtonRec.Y = (int)pressStartPos.Y-10;
+            startButtonRec.Width = startButtonTexture.Width / 2;
+            startButtonRec.X = (int)(pressStartPos.X + pressStartSize.X + 5);
+            startButtonRec.Height = startButtonTexture.Height/2;
 
-            titlePos.X = (int)(centerX-(gameTitleTexture.Width / 2));
-            titlePos.Y = g.GraphicsDevice.Viewport.TitleSafeArea.Top+50;
+            avatarTitlePos.X = centerX-(avatarTitleTexture.Width / 2);
+            avatarTitlePos.Y = g.GraphicsDevice.Viewport.TitleSafeArea.Top+50;
 
-            titlePos1.X = (int)(centerX-(gameTitleTexture1.Width / 2));
+            scentWarsTitlePos.X = centerX-(scentWarsTitleTexture.Width / 2);
             // The second title line sits directly below the first, its top at the first texture's
             // bottom.
-            titlePos1.Y = titlePos.Y + gameTitleTexture.Height;
+            scentWarsTitlePos.Y = avatarTitlePos.Y + avatarTitleTexture.Height;
 
             IAudioEngineService audioEngineService = (IAudioEngineService)base.Game.Services.GetService(typeof(IAudioEngineService));
             
@@ -90,10 +90,10 @@ namespace EldaNor.GameScreen
             soundBackground.AddToWorkQueueMethod = Worker.AddNormal;
             soundBackground.AddToQueue();
 
-            soundPlay = new WorkEventSoundPlay();
-            soundPlay.SoundBank = audioEngineService.SoundBank;
-            soundPlay.SoundName = "Select";
-            soundPlay.AddToWorkQueueMethod = Worker.AddNormal;
+            selectSound = new WorkEventSoundPlay();
+            selectSound.SoundBank = audioEngineService.SoundBank;
+            selectSound.SoundName = "Select";
+            selectSound.AddToWorkQueueMethod = Worker.AddNormal;
         }
 
         public override void AddServices()
@@ -148,40 +148,32 @@ namespace EldaNor.GameScreen
 
             // Pads are checked in order One to Four and the first one pressing Start becomes the
             // primary player; the return stops later checks from overriding it.
-            GamePadState gpState = GamePad.GetState(PlayerIndex.One);
-            GamePadButtons b = gpState.Buttons;
-            if (b.Start == ButtonState.Pressed)
+            if (GamePad.GetState(PlayerIndex.One).Buttons.Start == ButtonState.Pressed)
             {
-                soundPlay.AddToQueue();
+                selectSound.AddToQueue();
                 screenManagerService.PrimaryPlayerIndex = PlayerIndex.One;
                 Start();
                 return;
             }
-            GamePadState gpState2 = GamePad.GetState(PlayerIndex.Two);
-            GamePadButtons b2 = gpState2.Buttons;
-            if (b2.Start == ButtonState.Pressed)
+            if (GamePad.GetState(PlayerIndex.Two).Buttons.Start == ButtonState.Pressed)
             {
-                soundPlay.AddToQueue();
+                selectSound.AddToQueue();
                 screenManagerService.PrimaryPlayerIndex = PlayerIndex.Two;
                 Start();
                 return;
             }
 
-            GamePadState gpState3 = GamePad.GetState(PlayerIndex.Three);
-            GamePadButtons b3 = gpState3.Buttons;
-            if (b3.Start == ButtonState.Pressed)
+            if (GamePad.GetState(PlayerIndex.Three).Buttons.Start == ButtonState.Pressed)
             {
-                soundPlay.AddToQueue();
+                selectSound.AddToQueue();
                 screenManagerService.PrimaryPlayerIndex = PlayerIndex.Three;
                 Start();
                 return; 
             }
 
-            GamePadState gpState4 = GamePad.GetState(PlayerIndex.Four);
-            GamePadButtons b4 = gpState4.Buttons;
-            if (b4.Start == ButtonState.Pressed)
+            if (GamePad.GetState(PlayerIndex.Four).Buttons.Start == ButtonState.Pressed)
             {
-                soundPlay.AddToQueue();
+                selectSound.AddToQueue();
                 screenManagerService.PrimaryPlayerIndex = PlayerIndex.Four;
                 Start();
                 return;
@@ -192,7 +184,7 @@ namespace EldaNor.GameScreen
             // Enter on the keyboard makes player One primary.
             if (kb.IsKeyDown(Keys.Enter))
             {
-                soundPlay.AddToQueue();
+                selectSound.AddToQueue();
                 screenManagerService.PrimaryPlayerIndex = PlayerIndex.One;
                 Start();
             }
@@ -215,12 +207,12 @@ namespace EldaNor.GameScreen
             base.Game.GraphicsDevice.BlendState = BlendState.AlphaBlend;
 
             spriteBatch.Begin();
-            spriteBatch.Draw(gameTitleTexture, titlePos, new Color(255, 255, 255, (int)titleAlpha));
-            spriteBatch.Draw(gameTitleTexture1, titlePos1, new Color(255, 255, 255, (int)titleAlpha));
+            spriteBatch.Draw(avatarTitleTexture, avatarTitlePos, new Color(255, 255, 255, (int)titleAlpha));
+            spriteBatch.Draw(scentWarsTitleTexture, scentWarsTitlePos, new Color(255, 255, 255, (int)titleAlpha));
             // Prompt and button fade with the background, so they appear only after the titles are
             // fully shown.
-            spriteBatch.DrawString(TitleScreen.Font18pt, "Press Start", startButtonPos, new Color(255, 255, 255, (int)backgroundAlpha));
-            spriteBatch.Draw(startButtonTexture, startButtonTexturesRec, new Color(255, 255, 255, (int)backgroundAlpha));
+            spriteBatch.DrawString(TitleScreen.Font18pt, "Press Start", pressStartPos, new Color(255, 255, 255, (int)backgroundAlpha));
+            spriteBatch.Draw(startButtonTexture, startButtonRec, new Color(255, 255, 255, (int)backgroundAlpha));
             spriteBatch.End();
         }
         #endregion

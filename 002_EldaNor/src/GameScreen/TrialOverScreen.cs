@@ -56,8 +56,8 @@ namespace EldaNor.GameScreen
             Viewport vp = Game.GraphicsDevice.Viewport;
             // Midpoint of the viewport; each text line is centered by subtracting half its
             // measured width.
-            int centerX = (int)((vp.X + Game.GraphicsDevice.Viewport.Width) / 2);
-            int centerY = (int)((vp.Y + Game.GraphicsDevice.Viewport.Height) / 2);
+            int centerX = (vp.X + Game.GraphicsDevice.Viewport.Width) / 2;
+            int centerY = (vp.Y + Game.GraphicsDevice.Viewport.Height) / 2;
 
             windowRec.Width = 1280;
             windowRec.Height = 720;
@@ -95,10 +95,10 @@ namespace EldaNor.GameScreen
 
             bButtonRec.Width = bButtonTexture.Width / 3;
             bButtonRec.Height = bButtonTexture.Height / 3;
-            Vector2 temp = Font14pt.MeasureString("Purchase");
+            Vector2 purchaseSize = Font14pt.MeasureString("Purchase");
             // B sits 15 pixels after the end of the "Purchase" label, so its place follows the
             // label's measured width.
-            bButtonRec.X = (int)(purchasePos.X + temp.X + 15);
+            bButtonRec.X = (int)(purchasePos.X + purchaseSize.X + 15);
             bButtonRec.Y = aButtonRec.Y;
 
             exitPos.X = bButtonRec.X + bButtonRec.Width + 3;
