@@ -291,8 +291,7 @@ namespace EldaNor.Barracks
             pos.Y = pos.Y + .01f;
             // Scale is applied before translation, so the 1.5 x 1 x 3 footprint stays centered on
             // the barracks.
-            Matrix m = shadowScaleMatrix;
-            shadowWorld = m * Matrix.CreateTranslation(pos); 
+            shadowWorld = shadowScaleMatrix * Matrix.CreateTranslation(pos); 
         }
 
 		public override void CollideMap(MapComponent mc)

@@ -85,8 +85,7 @@ namespace EldaNor.Barrior {
             Vector3 trans = drawWorld.Translation;
             // The shadow sits just above the ground at y 0.02, scaled 3 in X and Z.
             trans.Y = .02f;
-            Matrix scale = shadowScaleMatrix;
-            shadowWorld = scale * Matrix.CreateTranslation(trans);
+            shadowWorld = shadowScaleMatrix * Matrix.CreateTranslation(trans);
         }
 
         protected override void DrawModel() {

@@ -10,18 +10,17 @@ namespace EldaNor.CameraControl {
     public class CameraBehaviorAdapter {
 
         public CameraBehaviorData Data;
-        public StateChange LeftTrigger;
+        public StateChange RightTrigger;
         public StateChange TrackFollow;
         public StateChange CameraTarget;
 
         public CameraBehaviorAdapter() {
-            LeftTrigger = new StateChange(LeftTriggerComplete);
+            RightTrigger = new StateChange(RightTriggerComplete);
             TrackFollow = new StateChange(TrackFollowComplete);
             CameraTarget = new StateChange(CameraTargetComplete);
         }
 
-        public void LeftTriggerComplete() {
-            // The left-trigger event is forwarded to RightTriggerComplete.
+        public void RightTriggerComplete() {
             Data.CurrentBehavior.RightTriggerComplete();
         }
 

@@ -80,7 +80,7 @@ namespace EldaNor.CameraControl
 			
 			//State change setup
 			stateController.RegisterState(behaviorData.RightTrigger.StateEntity,
-			                              new StateEntityBinding(WorkState.COMPLETE_STATE,adapter.LeftTrigger));
+			                              new StateEntityBinding(WorkState.COMPLETE_STATE,adapter.RightTrigger));
 			stateController.RegisterState(behaviorData.TrackFollower.StateEntity,
 			                              new StateEntityBinding(WorkState.COMPLETE_STATE,adapter.TrackFollow));
 			stateController.RegisterState(behaviorData.CameraTarget.StateEntity,

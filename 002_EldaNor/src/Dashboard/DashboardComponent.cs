@@ -339,9 +339,9 @@ namespace EldaNor.Dashboard
             return visibleComponents;
         }
 
-        public void PowerUpName(string pun)
+        public void PowerUpName(string name)
         {
-            powerUpString = pun;
+            powerUpString = name;
             // The power-up name stays visible for 100 Draw calls and counts down once per frame.
             powerUpCount = 100;
         }

@@ -48,13 +48,13 @@ namespace EldaNor.Fog {
             if (skunkCount != 0) {
                 // Target distance is 200 times the ratio plus 60; e.g. 10 spice against 5 skunk
                 // gives 460.
-                float dt = (spiceCount / skunkCount) * 200 + 60;
+                float targetFogEnd = (spiceCount / skunkCount) * 200 + 60;
                 // Moves at most 2 per tick, and not at all within 2 of the target, so the fog
                 // changes gradually.
-                if (dt > fogEnd + incr) {
+                if (targetFogEnd > fogEnd + incr) {
                     fogEnd += incr;
                 }
-                else if (dt < fogEnd - incr) {
+                else if (targetFogEnd < fogEnd - incr) {
                     fogEnd -= incr;
                 }
                 if (fogEnd < 60) {

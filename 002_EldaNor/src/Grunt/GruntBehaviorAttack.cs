@@ -203,7 +203,7 @@ namespace EldaNor.Grunt
             base.LineOfSightComplete();
 
             MapComponent target = null;
-            MapComponent spiceTrap = null;
+            MapComponent friendlyTarget = null;
 
             // Among the visible components, keep the own-team component and the enemy with the
             // lowest Smell; on a tie the first one found stays.
@@ -223,13 +223,13 @@ namespace EldaNor.Grunt
                             {
                                 if (commonDescription.Smell < commonDescription.MaxSmell)
                                 {
-                                    if (spiceTrap == null)
+                                    if (friendlyTarget == null)
                                     {
-                                        spiceTrap = mapComponent;
+                                        friendlyTarget = mapComponent;
                                     }
-                                    else if (commonDescription.Smell < ((CommonDescription.CommonDescription)spiceTrap.MapComponentDescription).Smell)
+                                    else if (commonDescription.Smell < ((CommonDescription.CommonDescription)friendlyTarget.MapComponentDescription).Smell)
                                     {
-                                        spiceTrap = mapComponent;
+                                        friendlyTarget = mapComponent;
                                     }
                                 }
                             }
@@ -254,10 +254,10 @@ namespace EldaNor.Grunt
             // first.
             if (teamOrder == true)
             {
-                if (spiceTrap != null)
+                if (friendlyTarget != null)
                 {
-                    UpdateRotation(spiceTrap.MapComponentDescription.World.Translation);
-                    Data.AttackBehavior.MapComponent = spiceTrap;
+                    UpdateRotation(friendlyTarget.MapComponentDescription.World.Translation);
+                    Data.AttackBehavior.MapComponent = friendlyTarget;
                     Data.FlushBehavior.NextBehavior = Data.AttackBehavior;
                     Data.CurrentBehavior = Data.FlushBehavior;
                     Data.CurrentBehavior.Reset();
@@ -291,10 +291,10 @@ namespace EldaNor.Grunt
                     Data.CurrentBehavior.Reset();
                     Data.StageService.SetLatestEnemyPosition(Data.Grunt.GruntDescription.TeamId, target.MapComponentDescription.World.Translation);
                 }
-                else if (spiceTrap != null)
+                else if (friendlyTarget != null)
                 {
-                    UpdateRotation(spiceTrap.MapComponentDescription.World.Translation);
-                    Data.AttackBehavior.MapComponent = spiceTrap;
+                    UpdateRotation(friendlyTarget.MapComponentDescription.World.Translation);
+                    Data.AttackBehavior.MapComponent = friendlyTarget;
                     // Without a team order, an own-team component is faced and stored but not
                     // attacked; the flush leads to searching instead.
                     Data.FlushBehavior.NextBehavior = Data.SearchBehavior;

@@ -364,8 +364,7 @@ namespace EldaNor.Grunt
             // until Initialize is called on it again.
             base.Dispose();
             // return the grunt component to the factory
-            GruntFactory GF = GruntFactory.Instance(Game);
-            GF.Free(this);
+            GruntFactory.Instance(Game).Free(this);
         }
 
 

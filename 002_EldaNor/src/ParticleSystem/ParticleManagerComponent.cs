@@ -12,7 +12,7 @@ namespace EldaNor.ParticleSystem {
         // Load in Skunk and Spice smoke 
         public static readonly int TYPE_SPAWN_SPICE = 0;
         /// <summary>
-        /// Each constant is an index into configFileNames and particles, so its value must match
+        /// Each constant is an index into configFileNames and particleSystems, so its value must match
         /// the position of its config name in that array.
         /// </summary>
         public static readonly int TYPE_SPAWN_SKUNK = 1;
@@ -69,7 +69,7 @@ namespace EldaNor.ParticleSystem {
         /// <summary>
         /// Instances of the used particle systems.
         /// </summary>
-        private ParticleSystem[] particles;
+        private ParticleSystem[] particleSystems;
         /// <summary>
         /// Camera description.
         /// </summary>
@@ -89,10 +89,10 @@ namespace EldaNor.ParticleSystem {
 
             // One particle system is created per config name, and all content is loaded at
             // construction, before Initialize runs.
-            particles = new ParticleSystem[configFileNames.Length];
+            particleSystems = new ParticleSystem[configFileNames.Length];
             for(int i = 0; i < configFileNames.Length; i++) {
-                particles[i] = new ParticleSystem(g, g.Content, configFileNames[i]);
-                particles[i].LoadContent(g);
+                particleSystems[i] = new ParticleSystem(g, g.Content, configFileNames[i]);
+                particleSystems[i].LoadContent(g);
             }
            
             // A high draw order puts particles late in the draw sequence, over most of the scene.
@@ -147,10 +147,10 @@ namespace EldaNor.ParticleSystem {
         /// <param name="count">Number of particles to add.</param>
         /// <param name="position">Position of particles.</param>
         public void AddParticle(int type, int count, ref Microsoft.Xna.Framework.Vector3 position) {
-            // There is no bounds check: type must be a valid index into particles, and a count of
+            // There is no bounds check: type must be a valid index into particleSystems, and a count of
             // zero or less adds nothing.
             for (int i = 0; i < count; i++)
-                particles[type].AddParticle(position, Microsoft.Xna.Framework.Vector3.Zero);
+                particleSystems[type].AddParticle(position, Microsoft.Xna.Framework.Vector3.Zero);
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace EldaNor.ParticleSystem {
             // each cycle.
             UpdateCount = 1;
             for (int i = 0; i < configFileNames.Length; i++)
-                particles[i].Update(screenManagerService.UpdateTime);
+                particleSystems[i].Update(screenManagerService.UpdateTime);
         }
 
         /// <summary>
@@ -173,8 +173,8 @@ namespace EldaNor.ParticleSystem {
             for (int i = 0; i < configFileNames.Length; i++) {
                 // The camera matrices are read fresh on every draw because the camera description
                 // changes as the camera moves.
-                particles[i].SetCamera(cameraDescription.View, cameraDescription.Projection);
-                particles[i].Draw(Game);
+                particleSystems[i].SetCamera(cameraDescription.View, cameraDescription.Projection);
+                particleSystems[i].Draw(Game);
             }
         }
     }

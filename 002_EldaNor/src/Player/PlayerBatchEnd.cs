@@ -60,7 +60,6 @@ namespace EldaNor.Player
             }
             if (AnimationBatch.StateEntity.State == WorkState.IDLE_STATE)
             {
-                IntegrityAvatarAnimation current = Data.Player.CurrentAnimation;
                 // The reset flag is consumed on the next idle animation frame whether or not the
                 // target is a blend.
                 if (NextAnimationReset)

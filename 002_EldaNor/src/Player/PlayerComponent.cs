@@ -221,9 +221,6 @@ namespace EldaNor.Player
 				if (!ad.IsValid) {
 					return base.GetAvatarRenderer();
 				}
-				else {
-					GameDefaults gd = Gamer.SignedInGamers[isms.PrimaryPlayerIndex].GameDefaults;
-				}
 			}
 			else {
 				ad = AvatarDescription.CreateRandom();
@@ -274,13 +271,13 @@ namespace EldaNor.Player
 
 			behaviorData.Translate.MovementSpeed = PlayerDescription.Speed;
 
-			IScreenPlayService screenService = (IScreenPlayService)Game.Services.GetService(typeof(IScreenPlayService));
+			IScreenPlayService screenPlayService = (IScreenPlayService)Game.Services.GetService(typeof(IScreenPlayService));
 			behaviorData.Translate.NewPosition = MapComponentDescription.World.Translation;
 			behaviorData.Translate.NewTargetPosition = newTargetPosition;
 			behaviorData.Translate.TargetOffset = PlayerDescription.TargetOffset;
 			behaviorData.Translate.StartingAngleY = PlayerDescription.Rotation.Y;
 
-			behaviorData.Translate.Map = screenService.Map;
+			behaviorData.Translate.Map = screenPlayService.Map;
 			behaviorData.Translate.CameraDescription = cameraDescription;
 			behaviorData.Translate.ElapsedTime = (float)behaviorData.ScreenManagerService.UpdateTime.ElapsedGameTime.TotalSeconds;
 			behaviorData.Translate.TargetAngleX = PlayerDescription.TargetAngleX;
@@ -357,8 +354,6 @@ namespace EldaNor.Player
 			dashboardService.VisibleComponents().Add(this);
 			#endregion
 
-			IAudioEngineService audioEngineService = (IAudioEngineService)Game.Services.GetService(typeof(IAudioEngineService));
-			
 			#region adjust light to reflect team colors
 			// Any team id other than skunk gets the spice lighting.
 			if (PlayerDescription.TeamId == EldaNor.CommonDescription.CommonDescription.TEAM_SKUNK) {

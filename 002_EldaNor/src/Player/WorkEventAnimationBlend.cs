@@ -44,7 +44,7 @@ namespace EldaNor.Player
             //Iterate through all the influenced bones and copy the animation transforms from the upper body
             //to the leg array of animation transforms. 
             for (int bone = 0; bone < influenceBones.Length; bone++)
-                lowerBodyTransforms[(int)influenceBones[bone]] = upperBodyTransforms[(int)influenceBones[bone]];
+                lowerBodyTransforms[influenceBones[bone]] = upperBodyTransforms[influenceBones[bone]];
             // The copy must finish before base.Execute so that whatever runs on completion sees
             // the blended pose.
             base.Execute();

@@ -114,7 +114,7 @@ namespace EldaNor.Player
                 return;
             }
 
-            Vector3 quadNewTargetPosition = Vector3.Zero;
+            Vector3 rotatedTargetOffset = Vector3.Zero;
 
             // Pitch is clamped to about -0.45..0.7 radians by reverting the step that would leave
             // the range, rather than snapping to the limit.
@@ -134,9 +134,9 @@ namespace EldaNor.Player
             // tempMatrix1 keeps the yaw alone for next frame's movement.
             Matrix.Multiply(ref tempMatrix2, ref tempMatrix1, out tempMatrix2);
             
-            Vector3.Transform(ref TargetOffset, ref tempMatrix2, out quadNewTargetPosition);
+            Vector3.Transform(ref TargetOffset, ref tempMatrix2, out rotatedTargetOffset);
             
-            NewTargetPosition = NewPosition + quadNewTargetPosition;
+            NewTargetPosition = NewPosition + rotatedTargetOffset;
         }
 
         protected override void UpdateWorld(ref Vector3 oldPosition)

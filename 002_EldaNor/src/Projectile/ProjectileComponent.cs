@@ -122,10 +122,10 @@ namespace EldaNor.Projectile {
 			this.behaviorData.Translate.Map = screenPlayService.Map;
 			this.behaviorData.Unregister.Map = screenPlayService.Map;
 			this.behaviorData.Register.Map = screenPlayService.Map;
-			ITransformBatcherService ms = (ITransformBatcherService)base.Game.Services.GetService(typeof(ITransformBatcherService));
-			this.behaviorData.Translate.AddToWorkQueueMethod = ms.TransformBatch.AddWorkRequest;
-			this.behaviorData.Unregister.AddToWorkQueueMethod = ms.TransformBatch.AddWorkRequest;
-			this.behaviorData.Register.AddToWorkQueueMethod = ms.TransformBatch.AddWorkRequest;
+			ITransformBatcherService transformBatcherService = (ITransformBatcherService)base.Game.Services.GetService(typeof(ITransformBatcherService));
+			this.behaviorData.Translate.AddToWorkQueueMethod = transformBatcherService.TransformBatch.AddWorkRequest;
+			this.behaviorData.Unregister.AddToWorkQueueMethod = transformBatcherService.TransformBatch.AddWorkRequest;
+			this.behaviorData.Register.AddToWorkQueueMethod = transformBatcherService.TransformBatch.AddWorkRequest;
 			this.behaviorData.ScreenManagerService = (IScreenManagerService)base.Game.Services.GetService(typeof(IScreenManagerService));
 			this.behaviorData.ScreenService = (IScreenService)base.Game.Services.GetService(typeof(IScreenService));
 			// Each fresh projectile starts in pre-launch, following the hand until Launch is
@@ -223,8 +223,7 @@ namespace EldaNor.Projectile {
 			// The shadow is placed just above the ground at y = 0.01, likely to avoid z-fighting
 			// with it.
 			vp.Y = 0.01f;
-			Matrix sws = this.shadowScaleMatrix;
-			this.shadowWorld = sws * Matrix.CreateTranslation(vp);
+			this.shadowWorld = this.shadowScaleMatrix * Matrix.CreateTranslation(vp);
 		}
 		protected override void DrawModel() {
 			base.DrawModel();

@@ -67,8 +67,8 @@ namespace EldaNor.Stage
             // Both stacks start empty, so HaveLatestEnemyPosition is false for each team until a
             // base or turret is placed or a position is reported.
             this.enemyPositions = new Stack<Vector3>[2];
-            this.enemyPositions[0] = new Stack<Vector3>();
-            this.enemyPositions[1] = new Stack<Vector3>();
+            this.enemyPositions[CommonDescription.CommonDescription.TEAM_SPICE] = new Stack<Vector3>();
+            this.enemyPositions[CommonDescription.CommonDescription.TEAM_SKUNK] = new Stack<Vector3>();
 
             this.random = new Random();
 

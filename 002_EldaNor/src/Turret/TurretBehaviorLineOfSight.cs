@@ -121,7 +121,7 @@ namespace EldaNor.Turret
         {
             //Create the projectile
             ProjectileFactory factory = ProjectileFactory.Instance(Data.Turret.Game);
-            ProjectileDescription projDesc = (ProjectileDescription)Data.Turret.TurretDescription.ProjectileDescription;
+            ProjectileDescription projDesc = Data.Turret.TurretDescription.ProjectileDescription;
             //create the default matrix for calculation parameters
             pos = Data.Turret.TurretDescription.World.Translation;
             // The launch point is fixed at height 2.2 above the turret's ground position.

@@ -271,8 +271,8 @@ namespace EldaNor.Turret
 
             behaviorData.Register.AddToQueue();
 
-            ICameraDistanceManagerService m = (ICameraDistanceManagerService)Game.Services.GetService(typeof(ICameraDistanceManagerService));
-            m.Register(cameraDistanceEvent);
+            ICameraDistanceManagerService cameraDistanceManagerService = (ICameraDistanceManagerService)Game.Services.GetService(typeof(ICameraDistanceManagerService));
+            cameraDistanceManagerService.Register(cameraDistanceEvent);
         }
 
         public override void Update()
@@ -362,8 +362,7 @@ namespace EldaNor.Turret
             // Raised 0.01 above the turret's position so the shadow does not z-fight with the
             // ground.
             temp.Y = temp.Y + 0.01f;
-            Matrix t = shadowScaleMatrix;
-            shadowWorld = t * Matrix.CreateTranslation(temp);
+            shadowWorld = shadowScaleMatrix * Matrix.CreateTranslation(temp);
         }
 
         public override void CollideMap(MapComponent mc)

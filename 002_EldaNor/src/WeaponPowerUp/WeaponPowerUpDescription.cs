@@ -31,8 +31,8 @@ namespace EldaNor.WeaponPowerUp
             base.Copy(id);
 
             // Throws an InvalidCastException unless id is a WeaponPowerUpDescription.
-            WeaponPowerUpDescription petd = (WeaponPowerUpDescription)id;
-            ExplosionType = petd.ExplosionType;
+            WeaponPowerUpDescription wpud = (WeaponPowerUpDescription)id;
+            ExplosionType = wpud.ExplosionType;
         }
         #endregion
     }

@@ -30,9 +30,9 @@ namespace EldaNor.WeaponPowerUp
 		/// </summary>
 		protected override IntegrityComponent Create()
 		{
-			var it = new WeaponPowerUpComponent(game);
-			it.Initialize(new WeaponPowerUpDescription());			
-			return it;
+			var weaponPowerUpComponent = new WeaponPowerUpComponent(game);
+			weaponPowerUpComponent.Initialize(new WeaponPowerUpDescription());			
+			return weaponPowerUpComponent;
 		}
 	}
 }
