@@ -16,7 +16,7 @@ namespace Integrity.GameMap
     /// </summary>
     public class Map
     {
-        private delegate void AddCellDelegate(MapCell gmk, 
+        private delegate void AddCellDelegate(MapCell index, 
                                               List<MapCell> occuppiedCells,
                                               List<MapCell> unoccuppiedCells,
                                               MapCellFactory factory);
@@ -174,20 +174,20 @@ namespace Integrity.GameMap
 
         public void UnRegister(MapComponent component)
         {
-            List<MapCell> MapCells = component.FootPrint;
+            List<MapCell> footPrint = component.FootPrint;
 
-            for (int i = 0; i < MapCells.Count; i++)
+            for (int i = 0; i < footPrint.Count; i++)
             {
-                MapCell kMap = MapCells[i];
-                kMap.Unregister(component);
-                if (kMap.RegisterCount == 0)
+                MapCell cell = footPrint[i];
+                cell.Unregister(component);
+                if (cell.RegisterCount == 0)
                 {
-                    map.Remove(kMap);
-                    cellFactory.Free(kMap);
+                    map.Remove(cell);
+                    cellFactory.Free(cell);
                 }
             }
 
-            MapCells.Clear();
+            footPrint.Clear();
         }
 
         public void GetNewCells(ref BoundingBox bb, MapCellFactory factory, 

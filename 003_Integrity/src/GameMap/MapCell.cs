@@ -149,15 +149,15 @@ namespace Integrity.GameMap
             // masked: from 2048 it reaches the sign bit, which the X getter masks off, and an X
             // above 4095 does not fit and reads back wrongly through X.
             hashCode = x << 20;
-            int a = y << 12;
+            int bits = y << 12;
             // Masking keeps Y to 8 bits, so a Y of 256 packs as 0 and cannot spill into the X
             // bits.
-            a = a & (0xFF << 12);
-            hashCode |= a;
+            bits = bits & (0xFF << 12);
+            hashCode |= bits;
 
             // Masking keeps Z to 12 bits, so a Z of 4096 packs as 0.
-            a = z; a = a & 0xFFF;
-            hashCode |= a;
+            bits = z; bits = bits & 0xFFF;
+            hashCode |= bits;
         }
         
         ///<summary>
@@ -223,16 +223,16 @@ namespace Integrity.GameMap
 
             for (int i = 0; i < registeredComponents.Count; ++i)
             {
-                MapComponent g = registeredComponents[i];
+                MapComponent companion = registeredComponents[i];
 
                 // A component that is already registered is not tested against itself, but it is
                 // added again on success and its weight is counted again.
-                if (!ReferenceEquals(g, gmc) && !g.IsAcceptableCellCompanion(this, gmc))
+                if (!ReferenceEquals(companion, gmc) && !companion.IsAcceptableCellCompanion(this, gmc))
                 {
                     isSafe = false;
                     // Both sides are notified, each with the other component as the argument.
-                    g.CollideMap(gmc);    //notifies
-                    gmc.CollideMap(g);
+                    companion.CollideMap(gmc);    //notifies
+                    gmc.CollideMap(companion);
                 }
             }
 
@@ -274,12 +274,12 @@ namespace Integrity.GameMap
 		public bool IsRegistered(MapComponent gmc){
 		    // Matching uses MapComponent.Equals rather than the cell's hash code. The loop does
 		    // not stop at the first match, so the cost is always the full list.
-		    bool r = false;
+		    bool found = false;
 		    
             for (int i = 0; i < registeredComponents.Count; ++i)
-                if(registeredComponents[i].Equals(gmc)) { r = true; }
+                if(registeredComponents[i].Equals(gmc)) { found = true; }
             
-            return r;
+            return found;
 		}
 		#endregion
     }

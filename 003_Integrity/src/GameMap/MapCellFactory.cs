@@ -8,7 +8,7 @@ namespace Integrity.GameMap
     public class MapCellFactory : Factory<MapCell> 
     {
         public MapCellFactory() : base(3000) { }
-        public MapCellFactory(int cc) : base(cc) { }
+        public MapCellFactory(int cacheCount) : base(cacheCount) { }
         protected override MapCell Create()
         {
             return new MapCell();

@@ -33,13 +33,13 @@ namespace Integrity.Level
 
         public void AddLevel(Game game, LevelDescription levelDescription, Screen.Screen screen)
         {
-            char[] arr = { '_' };
+            char[] separators = { '_' };
             for (int i = 0; i < levelDescription.Items.Count; i++)
             {
                 String componentName = levelDescription.Items[i].Name;
                 // The lookup key is the text before the first underscore, e.g. "Tree_3" uses the
                 // creator for "Tree".
-                String[] nameSplit = componentName.Split(arr);
+                String[] nameSplit = componentName.Split(separators);
                 AddComponent addComponent = (AddComponent)componentCreatorMap[nameSplit[0]];
                 // Items with no registered creator are skipped without error.
                 if (addComponent != null)

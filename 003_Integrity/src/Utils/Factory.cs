@@ -21,9 +21,9 @@ namespace Integrity.Utils
             cache = new Queue<T>(cacheCount);            
         }
 
-        public Factory(int cc) 
+        public Factory(int cacheCount) 
         {
-            cacheCount = cc;
+            this.cacheCount = cacheCount;
             cache = new Queue<T>(cacheCount);
         }
 
@@ -55,17 +55,15 @@ namespace Integrity.Utils
                 }                
             }
                        
-            T t = cache.Dequeue();
-                        
-            return t;
+            return cache.Dequeue();
         }
 
         /// <summary>
         /// Nothing stops the same object being freed twice, so it could then be handed out twice.
         /// </summary>
-        public virtual void Free(T ic)
+        public virtual void Free(T item)
         {
-            cache.Enqueue(ic);
+            cache.Enqueue(item);
         }
 
         public void FreeListItems(List<T> l) 

@@ -13,16 +13,16 @@ namespace Integrity.Utils
         /// </summary>
         public static List<BoundingBox> CalcBB(Model model, Matrix[] bones, string name)
         {
-            List<BoundingBox> b = new List<BoundingBox>();
+            List<BoundingBox> boxes = new List<BoundingBox>();
 
             model.CopyAbsoluteBoneTransformsTo(bones);
             foreach (ModelMesh mesh in model.Meshes)
             {
                 // One box per mesh, in the same order as model.Meshes.
-                b.Add(CalcBB(mesh, bones));
+                boxes.Add(CalcBB(mesh, bones));
             }
 
-            return b;
+            return boxes;
         }
 
         public static BoundingBox CalcBB(ModelMesh mesh, Matrix[] bones)

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.GamerServices;
 
 using Integrity.Component;
 using Integrity.Utils;
@@ -22,15 +23,15 @@ namespace Integrity.Work
         public WorkEventAnimWorldUpdate()
         {
             BonesWorldSpace = new List<Matrix>();
-            // The count of 71 is fixed here and in Execute, so ParentBones, BindPose and the
-            // animation's bone list must each have at least 71 entries.
-            for (int i = 0; i < 71; i++)
+            // The bone count is fixed here and in Execute, so ParentBones,
+            // BindPose and the animation's bone list must each have at least that many entries.
+            for (int i = 0; i < AvatarRenderer.BoneCount; i++)
                 BonesWorldSpace.Add(Matrix.Identity);
         }
         public override void Execute()
         {
             IList<Matrix> Bones = Animation.UpdateAnimation.BoneTransforms;
-            for (int i = 0; i < 71; i++)
+            for (int i = 0; i < AvatarRenderer.BoneCount; i++)
             {
                 // Update worldSpaceBones at "i" setting up from Bones, ParentBone, BindPose, MapComponentDescription
                 Matrix parentWorldBone;

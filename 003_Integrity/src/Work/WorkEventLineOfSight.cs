@@ -29,13 +29,13 @@ namespace Integrity.Work
         {
             OutputComponents.Clear();
 
-            Vector2 blockB1 = Vector2.Zero;
-            Vector2 blockB2 = Vector2.Zero;
+            Vector2 sightStart = Vector2.Zero;
+            Vector2 edgeStart = Vector2.Zero;
                         
-            Vector2 blockE2 = Vector2.Zero;
+            Vector2 edgeEnd = Vector2.Zero;
             
-            blockB1.X = StartPosition.X;
-            blockB1.Y = StartPosition.Z;
+            sightStart.X = StartPosition.X;
+            sightStart.Y = StartPosition.Z;
                         
             for (int i = 0; i < TargetComponents.Count; i++)
             {
@@ -49,54 +49,54 @@ namespace Integrity.Work
 
                 for (int j = 0; j < BlockingComponents.Count; j++)
                 {
-                    MapComponent blocke = BlockingComponents[j];
+                    MapComponent blocker = BlockingComponents[j];
 
                     // A target is never counted as blocking itself.
-                    if (target != blocke)
+                    if (target != blocker)
                     {
                         Vector2 bbDimensions;
-                        bbDimensions.X = blocke.MapComponentDescription.BoundingBox.Max.X - blocke.MapComponentDescription.BoundingBox.Min.X;
-                        bbDimensions.Y = blocke.MapComponentDescription.BoundingBox.Max.Z - blocke.MapComponentDescription.BoundingBox.Min.Z;
+                        bbDimensions.X = blocker.MapComponentDescription.BoundingBox.Max.X - blocker.MapComponentDescription.BoundingBox.Min.X;
+                        bbDimensions.Y = blocker.MapComponentDescription.BoundingBox.Max.Z - blocker.MapComponentDescription.BoundingBox.Min.Z;
 
                         // Walks the box's four edges in turn: the Min.Z edge, then the Max.X edge,
                         // the Max.Z edge and the Min.X edge. Each edge starts where the last one
                         // ended.
-                        blockB2.X = blocke.MapComponentDescription.BoundingBox.Min.X;
-                        blockB2.Y = blocke.MapComponentDescription.BoundingBox.Min.Z;
-                        blockE2.X = blockB2.X + bbDimensions.X;
-                        blockE2.Y = blockB2.Y;
+                        edgeStart.X = blocker.MapComponentDescription.BoundingBox.Min.X;
+                        edgeStart.Y = blocker.MapComponentDescription.BoundingBox.Min.Z;
+                        edgeEnd.X = edgeStart.X + bbDimensions.X;
+                        edgeEnd.Y = edgeStart.Y;
                         
-                        if (intersects(blockB1, targetEnd, blockB2, blockE2))
+                        if (intersects(sightStart, targetEnd, edgeStart, edgeEnd))
                         {
                             intersectionFound = true;
                             break;
                         }
 
-                        blockB2.X = blockE2.X;
-                        blockB2.Y = blockE2.Y;
-                        blockE2.Y = blockE2.Y + bbDimensions.Y;
+                        edgeStart.X = edgeEnd.X;
+                        edgeStart.Y = edgeEnd.Y;
+                        edgeEnd.Y = edgeEnd.Y + bbDimensions.Y;
                         
-                        if (intersects(blockB1, targetEnd, blockB2, blockE2))
+                        if (intersects(sightStart, targetEnd, edgeStart, edgeEnd))
                         {
                             intersectionFound = true;
                             break;
                         }
 
-                        blockB2.X = blockE2.X;
-                        blockB2.Y = blockE2.Y;
-                        blockE2.X = blockE2.X - bbDimensions.X;
+                        edgeStart.X = edgeEnd.X;
+                        edgeStart.Y = edgeEnd.Y;
+                        edgeEnd.X = edgeEnd.X - bbDimensions.X;
 
-                        if (intersects(blockB1, targetEnd, blockB2, blockE2))
+                        if (intersects(sightStart, targetEnd, edgeStart, edgeEnd))
                         {
                             intersectionFound = true;
                             break;
                         }
 
-                        blockB2.X = blockE2.X;
-                        blockB2.Y = blockE2.Y;
-                        blockE2.Y = blockE2.Y - bbDimensions.Y;
+                        edgeStart.X = edgeEnd.X;
+                        edgeStart.Y = edgeEnd.Y;
+                        edgeEnd.Y = edgeEnd.Y - bbDimensions.Y;
 
-                        if (intersects(blockB1, targetEnd, blockB2, blockE2))
+                        if (intersects(sightStart, targetEnd, edgeStart, edgeEnd))
                         {
                             intersectionFound = true;
                             break;

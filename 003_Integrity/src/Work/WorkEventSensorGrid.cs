@@ -58,16 +58,16 @@ namespace Integrity.Work
 
             // UpdateComponent must be a MapComponent.
             MapComponent mapComp = (MapComponent)this.UpdateComponent;
-            Vector3 v3 = mapComp.MapComponentDescription.World.Translation;
+            Vector3 position = mapComp.MapComponentDescription.World.Translation;
             int startX, endX, startY, endY, startZ, endZ;
             // The int cast truncates toward zero. Example: X 2.5 with Radius 1 scans cells 1 to 3,
             // and X -0.5 scans -1 to 0.
-            startX = (int)(v3.X - this.Radius);
-            endX = (int)(v3.X + this.Radius);
-            startY = (int)(v3.Y - this.Radius);
-            endY = (int)(v3.Y + this.Radius);
-            startZ = (int)(v3.Z- this.Radius);
-            endZ = (int)(v3.Z + this.Radius);
+            startX = (int)(position.X - this.Radius);
+            endX = (int)(position.X + this.Radius);
+            startY = (int)(position.Y - this.Radius);
+            endY = (int)(position.Y + this.Radius);
+            startZ = (int)(position.Z- this.Radius);
+            endZ = (int)(position.Z + this.Radius);
             // A cube of cells is scanned, so components in its corners beyond Radius are sensed
             // too.
             for (int x = startX; x <= endX; x++)

@@ -364,19 +364,19 @@ namespace Integrity.Work
                 if (originFootPrintCells.Contains(mapCell) == false)
                 {
                     // Only add to the weight of outstretched cells if it isn't in some form of the originFootprint
-                    bool hasWeight = false;
+                    bool hasWeightlessComponent = false;
                     // The flag is set when the cell holds a weightless component, and then the
                     // cell costs only 1 instead of its full weight.
                     for (int j = 0; j < WeightlessComponents.Count; j++)
                     {
                         if (mapCell.IsRegistered(WeightlessComponents[j]))
                         {
-                            hasWeight = true;
+                            hasWeightlessComponent = true;
                             break;
                         }
                     }
 
-                    if (!hasWeight)
+                    if (!hasWeightlessComponent)
                     {
                         weight += mapCell.Weight;
                     }
@@ -491,11 +491,11 @@ namespace Integrity.Work
         {
             while (pc.PreviousPathCandidate != null)
             {
-                Vector3 v3 = factoryVector3.New();
-                v3.X = pc.Cell.X + 0.5f;
-                v3.Z = pc.Cell.Z + 0.5f;
-                v3.Y = pc.Cell.Y;
-                track.Add(v3);
+                Vector3 trackPoint = factoryVector3.New();
+                trackPoint.X = pc.Cell.X + 0.5f;
+                trackPoint.Z = pc.Cell.Z + 0.5f;
+                trackPoint.Y = pc.Cell.Y;
+                track.Add(trackPoint);
 
                 pc = pc.PreviousPathCandidate;
 

@@ -60,29 +60,29 @@ namespace Integrity.Work
 
             exitFlag = false;
             doneFlag = false;
-            // Priority 0 maps to highest and 3 to below normal. Any other value leaves
+            // Any priority other than the four WorkerPriority values leaves
             // workRequestList and waitHandle null, and ThreadRun then fails.
             switch (priority)
             {
-                case 0:
+                case WorkerPriority.HIGHEST_PRIORITY:
                     {
                         workRequestList = highestPriorityRequests;
                         waitHandle = highestPriorityWaitHandle;
                         break;
                     }
-                case 1:
+                case WorkerPriority.ABOVE_NORMAL_PRIORITY:
                     {
                         workRequestList = aboveNormalPriorityRequests;
                         waitHandle = aboveNormalPriorityWaitHandle;
                         break;
                     }
-                case 2:
+                case WorkerPriority.NORMAL_PRIORITY:
                     {
                         workRequestList = normalPriorityRequests;
                         waitHandle = normalPriorityWaitHandle;
                         break;
                     }
-                case 3:
+                case WorkerPriority.BELOW_NORMAL_PRIORITY:
                     {
                         workRequestList = belowNormalPriorityRequests;
                         waitHandle = belowNormalPriorityWaitHandle;
@@ -109,56 +109,54 @@ namespace Integrity.Work
             {
                 if (requestList.Count > 0)
                 {
-                    WorkEvent br = requestList.Dequeue();
+                    WorkEvent request = requestList.Dequeue();
                     // The state changes inside the lock, so no two workers can take and start the
                     // same request.
-                    br.StateEntity.State = WorkState.PROCESSING_STATE;
-                    return br;
+                    request.StateEntity.State = WorkState.PROCESSING_STATE;
+                    return request;
                 }
             }
             return null;
         }
-        public static void AddHighestPriorityRequest(WorkEvent behaviorRequest)
+        public static void AddHighestPriorityRequest(WorkEvent request)
         {
             lock (highestPriorityRequests)
             {
-                highestPriorityRequests.Enqueue(behaviorRequest);
+                highestPriorityRequests.Enqueue(request);
             }
             // Set is called after the lock is released. An AutoResetEvent releases one worker, and
             // extra signals while the event is already set are merged into one.
             highestPriorityWaitHandle.Set();
         }
-        public static void AddAboveNormalPriorityRequest(WorkEvent behaviorRequest)
+        public static void AddAboveNormalPriorityRequest(WorkEvent request)
         {
             lock (aboveNormalPriorityRequests)
             {
-                aboveNormalPriorityRequests.Enqueue(behaviorRequest);
+                aboveNormalPriorityRequests.Enqueue(request);
             }
             aboveNormalPriorityWaitHandle.Set();
         }
-        public static void AddNormalPriorityRequest(WorkEvent behaviorRequest)
+        public static void AddNormalPriorityRequest(WorkEvent request)
         {
             lock (normalPriorityRequests)
             {
-                normalPriorityRequests.Enqueue(behaviorRequest);
+                normalPriorityRequests.Enqueue(request);
             }
             normalPriorityWaitHandle.Set();
         }
-        public static void AddBelowNormalPriorityRequest(WorkEvent behaviorRequest)
+        public static void AddBelowNormalPriorityRequest(WorkEvent request)
         {
             lock (belowNormalPriorityRequests)
             {
-                belowNormalPriorityRequests.Enqueue(behaviorRequest);
+                belowNormalPriorityRequests.Enqueue(request);
             }
             belowNormalPriorityWaitHandle.Set();
         }
         /// <summary>
-        /// Handle all behavior requests in the BehaviorRequest queue.
+        /// Handle all requests in this worker's queue.
         /// </summary>
         public void ThreadRun()
         {
-            // Set process to whatever we entered... processor[processor]
-            System.Threading.Thread thread = System.Threading.Thread.CurrentThread;
             WorkEvent request;
             request = null;
             while (!exitFlag)
