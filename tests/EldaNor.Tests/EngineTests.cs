@@ -55,8 +55,8 @@ namespace EldaNor.Tests
             CameraDescription update = new CameraDescription();
             update.FieldOfView = MathHelper.PiOver4;
             update.AspectRatio = 16f / 9f;
-            update.NearPlainDistance = 0.01f;
-            update.FarPlainDistance = 200;
+            update.NearPlaneDistance = 0.01f;
+            update.FarPlaneDistance = 200;
             update.Position = new Vector3(0, 0, 5);
             update.UpVector = Vector3.Up;
             update.UpdateProjection();
@@ -67,7 +67,7 @@ namespace EldaNor.Tests
             update.Position = new Vector3(10, 0, 5);
             update.UpdateView();
 
-            Assert.Equal(draw.View * draw.Projection, draw.BoundingFrustrum.Matrix);
+            Assert.Equal(draw.View * draw.Projection, draw.BoundingFrustum.Matrix);
         }
 
         /// <summary>

@@ -238,7 +238,7 @@ namespace EldaNor.Barracks
         {
             base.Draw();
             // Both the barracks and its shadow are skipped when outside the frustum.
-            if (InCameraFrustrum)
+            if (InCameraFrustum)
             {
                 basicComponent.Draw();
                 if (drawShadow) DrawShadow();

@@ -398,7 +398,7 @@ namespace EldaNor.Dashboard
 
                 // Bars with zero alpha are skipped. The black outline takes the bar's alpha so
                 // both fade together.
-                if(hbb.Component.InCameraFrustrum
+                if(hbb.Component.InCameraFrustum
                     && hbb.Color.A > 0)
                 {
                     // The outline is 2 pixels larger on every side, so it is 4 pixels wider and
@@ -431,7 +431,7 @@ namespace EldaNor.Dashboard
 
             if (stageExitComponent != null
                 && behaviorData.CalcStageExit.DrawPosition != Vector2.Zero
-                && stageExitComponent.InCameraFrustrum)
+                && stageExitComponent.InCameraFrustum)
             {
                 spriteBatch.DrawString(GameScreen.GameScreen.Font14pt, "Exit", behaviorData.CalcStageExit.DrawPosition, behaviorData.CalcStageExit.Color);
             }

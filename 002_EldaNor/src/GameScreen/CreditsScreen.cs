@@ -99,8 +99,8 @@ namespace EldaNor.GameScreen {
             cd.FieldOfView = MathHelper.ToRadians(45.0f);
             IGraphicsDeviceService gds = (IGraphicsDeviceService)Game.Services.GetService(typeof(IGraphicsDeviceService));
             cd.AspectRatio = gds.GraphicsDevice.Viewport.AspectRatio;
-            cd.NearPlainDistance = .01f;
-            cd.FarPlainDistance = 200.0f;
+            cd.NearPlaneDistance = .01f;
+            cd.FarPlaneDistance = 200.0f;
 
             Vector3 tranVec = new Vector3(0, 0, 5);
             cd.Position = tranVec;

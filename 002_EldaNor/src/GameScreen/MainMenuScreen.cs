@@ -327,8 +327,8 @@ namespace EldaNor.GameScreen
             cd.FieldOfView = MathHelper.ToRadians(45);
             IGraphicsDeviceService gds = (IGraphicsDeviceService)this.Game.Services.GetService(typeof(IGraphicsDeviceService));
             cd.AspectRatio = gds.GraphicsDevice.Viewport.AspectRatio;
-            cd.NearPlainDistance = 0.01f;
-            cd.FarPlainDistance = 200f;
+            cd.NearPlaneDistance = 0.01f;
+            cd.FarPlaneDistance = 200f;
             // The camera sits 5 units in front of the origin, looking at it. The smoke in AddSmoke
             // is placed relative to this view.
             Vector3 p = new Vector3(0.0f, 0.0f, 5.0f);

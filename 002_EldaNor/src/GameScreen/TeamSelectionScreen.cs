@@ -131,8 +131,8 @@ namespace EldaNor.GameScreen {
 			cd.FieldOfView = MathHelper.ToRadians(45.0f);
 			IGraphicsDeviceService graphicsDeviceService = (IGraphicsDeviceService)Game.Services.GetService(typeof(IGraphicsDeviceService));
 			cd.AspectRatio = graphicsDeviceService.GraphicsDevice.Viewport.AspectRatio;
-			cd.NearPlainDistance = .01f;
-			cd.FarPlainDistance = 200;
+			cd.NearPlaneDistance = .01f;
+			cd.FarPlaneDistance = 200;
 			// The camera sits 5 units along +Z and looks at the origin, so the scene is laid out
 			// around z = 0.
 			Vector3 camPos = new Vector3(0, 0, 5);

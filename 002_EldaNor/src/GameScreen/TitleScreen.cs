@@ -107,8 +107,8 @@ namespace EldaNor.GameScreen
 
             IGraphicsDeviceService graphicsDeviceService = (IGraphicsDeviceService)base.Game.Services.GetService(typeof(IGraphicsDeviceService));
             cameraDescription.AspectRatio = graphicsDeviceService.GraphicsDevice.Viewport.AspectRatio;
-            cameraDescription.NearPlainDistance = .01f;
-            cameraDescription.FarPlainDistance = 200.0f;
+            cameraDescription.NearPlaneDistance = .01f;
+            cameraDescription.FarPlaneDistance = 200.0f;
             Vector3 pos = new Vector3(0.0f,0.0f, 6.5f);
             cameraDescription.Position = pos;
             cameraDescription.OriginReference = pos;

@@ -166,8 +166,8 @@ namespace EldaNor.Stage
             // Uses the current viewport, so the camera keeps the shape the window had when the
             // stage was built.
             cDesc.AspectRatio = graphicsService.GraphicsDevice.Viewport.AspectRatio;
-            cDesc.NearPlainDistance = 0.01f;
-            cDesc.FarPlainDistance = 200.0f;
+            cDesc.NearPlaneDistance = 0.01f;
+            cDesc.FarPlaneDistance = 200.0f;
             Vector3 campos = new Vector3(0.0f, 0.0f, 5.0f);
             cDesc.Position = campos;
             cDesc.OriginReference = campos;

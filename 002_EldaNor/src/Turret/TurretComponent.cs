@@ -304,7 +304,7 @@ namespace EldaNor.Turret
             base.Draw();
             // Only the base and top are gated on the frustum; shadow is additionally gated on
             // camera closeness.
-            if (InCameraFrustrum)
+            if (InCameraFrustum)
             {
                 basicComponent.Draw();
                 top.Draw();

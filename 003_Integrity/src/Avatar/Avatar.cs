@@ -127,9 +127,9 @@ namespace Integrity.Avatar
         public override void Draw()
         {
             base.Draw();
-            // Relies on base.Draw, called just above, to have refreshed InCameraFrustrum this
+            // Relies on base.Draw, called just above, to have refreshed InCameraFrustum this
             // frame.
-            if (InCameraFrustrum)
+            if (InCameraFrustum)
             {
                 if(drawShadow)
                     DrawShadow();

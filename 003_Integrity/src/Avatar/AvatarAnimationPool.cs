@@ -27,18 +27,15 @@ namespace Integrity.Avatar
 
         public CustomAvatarAnimationPlayer CreateAnimation(string name)
         {
-            IntegrityAvatarData.CustomAvatarAnimationData cad;
-
             // Each asset is loaded once; later calls reuse the cached data.
             if (!animationMap.Contains(name))
             {
-                cad = game.Content.Load<IntegrityAvatarData.CustomAvatarAnimationData>(name);
-                animationMap.Add(name, cad);
+                animationMap.Add(name, game.Content.Load<IntegrityAvatarData.CustomAvatarAnimationData>(name));
             }
-            IntegrityAvatarData.CustomAvatarAnimationData cad2 = (IntegrityAvatarData.CustomAvatarAnimationData)(animationMap[name]);
+            IntegrityAvatarData.CustomAvatarAnimationData cad = (IntegrityAvatarData.CustomAvatarAnimationData)(animationMap[name]);
             // Every call returns a new player over the shared keyframes, so players do not share
             // playback state.
-            return new CustomAvatarAnimationPlayer(name, cad2.Length, cad2.Keyframes);
+            return new CustomAvatarAnimationPlayer(name, cad.Length, cad.Keyframes);
         }
     }
 }

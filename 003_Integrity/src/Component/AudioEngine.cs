@@ -54,7 +54,7 @@ namespace Integrity.Component
             Description = new AudioEngineDescription();
         }
 
-        public AudioEngineDescription SoundBatcherDescription
+        public AudioEngineDescription AudioEngineDescription
         {
             get { return (AudioEngineDescription)Description; }
         }
@@ -62,7 +62,7 @@ namespace Integrity.Component
         public void PlaySound3D(WorkEventSoundPlay3D workEvent)
         {
             // Requests beyond MaxParallelSounds in one batch are dropped.
-            if (newSoundList1.Count < SoundBatcherDescription.MaxParallelSounds)
+            if (newSoundList1.Count < AudioEngineDescription.MaxParallelSounds)
             {
                 newSoundList1.Add(workEvent);
             }
@@ -80,9 +80,9 @@ namespace Integrity.Component
         {
             base.Initialize(d);
 
-            engine = new Microsoft.Xna.Framework.Audio.AudioEngine(SoundBatcherDescription.AudioEngineName);
-            soundBank = new SoundBank(engine, SoundBatcherDescription.SoundBankName);
-            waveBank = new WaveBank(engine, SoundBatcherDescription.WaveBankName);
+            engine = new Microsoft.Xna.Framework.Audio.AudioEngine(AudioEngineDescription.AudioEngineName);
+            soundBank = new SoundBank(engine, AudioEngineDescription.SoundBankName);
+            waveBank = new WaveBank(engine, AudioEngineDescription.WaveBankName);
 
             audioEngineUpdate.SoundBank = soundBank;
             audioEngineUpdate.Engine = engine;

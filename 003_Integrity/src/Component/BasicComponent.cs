@@ -152,12 +152,12 @@ namespace Integrity.Component
                 // Remove translation for the world since
                 // we'll multiply the points by the world matrix
                 // to acquire the min and max values in world space.
-                Matrix translateMat = BasicComponentDescription.World;
+                Matrix rotationScale = BasicComponentDescription.World;
                 // Only rotation and scale are applied, to all eight corners, so a turned model stays
                 // inside the box. Keeping the translation out leaves MinOffset and MaxOffset
                 // relative to the component's position.
-                translateMat.Translation = Vector3.Zero;
-                BoundingBox turned = BoundingBox.CreateFromPoints(Array.ConvertAll(MapComponentDescription.BoundingBox.GetCorners(), corner => Vector3.Transform(corner, translateMat)));
+                rotationScale.Translation = Vector3.Zero;
+                BoundingBox turned = BoundingBox.CreateFromPoints(Array.ConvertAll(MapComponentDescription.BoundingBox.GetCorners(), corner => Vector3.Transform(corner, rotationScale)));
                 Vector3 min = turned.Min, max = turned.Max;
                 // Set the bounding box min and max to the transformed values.
                 MapComponentDescription.BoundingBox.Min = min;
@@ -228,7 +228,7 @@ namespace Integrity.Component
             base.Draw();
             // Don't draw if the camera cannot be in view of
             // the object.
-            if (!InCameraFrustrum)
+            if (!InCameraFrustum)
             {
                 return;
             }

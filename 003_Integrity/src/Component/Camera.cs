@@ -93,8 +93,8 @@ namespace Integrity.Component
         {
             workEventTarget.AddToWorkQueueMethod = batchEvent.AddWorkRequest;
             workEventTarget.Target = target;
-            IScreenPlayService sm = (IScreenPlayService)Game.Services.GetService(typeof(IScreenPlayService));
-            workEventTarget.Map = sm.Map;
+            IScreenPlayService screenPlayService = (IScreenPlayService)Game.Services.GetService(typeof(IScreenPlayService));
+            workEventTarget.Map = screenPlayService.Map;
             workEventTarget.AddToQueue();
         }    
     
@@ -114,7 +114,7 @@ namespace Integrity.Component
             drawDescription.RightVector = UpdateDescription.RightVector;
             drawDescription.Position = UpdateDescription.Position;
             drawDescription.Projection = UpdateDescription.Projection;
-            drawDescription.BoundingFrustrum.Matrix = UpdateDescription.BoundingFrustrum.Matrix;            
+            drawDescription.BoundingFrustum.Matrix = UpdateDescription.BoundingFrustum.Matrix;            
         }
     }
 }

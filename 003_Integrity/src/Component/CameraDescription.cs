@@ -28,16 +28,16 @@ namespace Integrity.Component
 
         public float FieldOfView { get; set; }
         public float AspectRatio { get; set; }
-        public float NearPlainDistance { get; set; }
-        public float FarPlainDistance { get; set; }
+        public float NearPlaneDistance { get; set; }
+        public float FarPlaneDistance { get; set; }
         public Matrix Projection;
 
         // Physics
-        public BoundingFrustum BoundingFrustrum;
+        public BoundingFrustum BoundingFrustum;
 
         public CameraDescription()
         {
-            BoundingFrustrum = new BoundingFrustum(Matrix.Identity);
+            BoundingFrustum = new BoundingFrustum(Matrix.Identity);
             //the camera is follwoing an object...we optimize for behind it
             FollowOffset = new Vector3(-0.5f, 1.5f, -3.0f);
         }
@@ -59,20 +59,20 @@ namespace Integrity.Component
         public void UpdateView()
         {
             Matrix.CreateLookAt(ref Position, ref Target, ref UpVector, out View);
-            UpdateBoundingFrustrum();
+            UpdateBoundingFrustum();
         }
 
         public void UpdateProjection()
         {
-            Matrix.CreatePerspectiveFieldOfView(FieldOfView, AspectRatio, NearPlainDistance, FarPlainDistance, out Projection);
-            UpdateBoundingFrustrum();
+            Matrix.CreatePerspectiveFieldOfView(FieldOfView, AspectRatio, NearPlaneDistance, FarPlaneDistance, out Projection);
+            UpdateBoundingFrustum();
         }
 
-        public void UpdateBoundingFrustrum()
+        public void UpdateBoundingFrustum()
         {
             // The frustum depends on both matrices, so changing either View or Projection
             // refreshes it.
-            BoundingFrustrum.Matrix = View * Projection;
+            BoundingFrustum.Matrix = View * Projection;
         }
 
         public override void Copy(IntegrityDescription id)
@@ -88,12 +88,12 @@ namespace Integrity.Component
             View = cameraDescription.View;
             FieldOfView = cameraDescription.FieldOfView;
             AspectRatio = cameraDescription.AspectRatio;
-            NearPlainDistance = cameraDescription.NearPlainDistance;
-            FarPlainDistance = cameraDescription.FarPlainDistance;
+            NearPlaneDistance = cameraDescription.NearPlaneDistance;
+            FarPlaneDistance = cameraDescription.FarPlaneDistance;
             Projection = cameraDescription.Projection;
             // Only the frustum's matrix is copied, so each description keeps its own
             // BoundingFrustum object.
-            BoundingFrustrum.Matrix = cameraDescription.BoundingFrustrum.Matrix;
+            BoundingFrustum.Matrix = cameraDescription.BoundingFrustum.Matrix;
         }
     }
 }

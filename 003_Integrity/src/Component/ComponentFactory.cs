@@ -21,9 +21,9 @@ namespace Integrity.Component
         public virtual IntegrityComponent New(IntegrityDescription id)
         {
             // Each object from New() is initialized with id before it is returned.
-            IntegrityComponent obj = New();
-            obj.Initialize(id);
-            return obj;
+            IntegrityComponent component = New();
+            component.Initialize(id);
+            return component;
         }
 
     }

@@ -188,11 +188,11 @@ namespace Integrity.Component
             // lower-priority work.
             input.AddToWorkQueueMethod = Worker.AddHighest;
             input.UpdateComponent = this;
-            IScreenManagerService IScreenManager = 
+            IScreenManagerService screenManagerService = 
                 (IScreenManagerService)g.Services.GetService
                     (typeof(IScreenManagerService));
             // Throws NullReferenceException if no IScreenManagerService is registered yet.
-            input.PlayerIndex = IScreenManager.PrimaryPlayerIndex;
+            input.PlayerIndex = screenManagerService.PrimaryPlayerIndex;
             
             leftStickChange = new WorkEventSyncBatch();
             leftStickChange.UpdateComponent = this;
@@ -569,18 +569,18 @@ namespace Integrity.Component
             prevAButton = enter;
             
             
-            bool backspace = false;
+            bool escape = false;
             if(state.IsKeyDown(Keys.Escape))
-                backspace = true;
+                escape = true;
                 
             // Escape is edge-detected the same way and maps to the B press event.
-            if(backspace && !prevBButton)
+            if(escape && !prevBButton)
             {
                 bButtonPress.Execute();
                 bButtonPress.Complete();
             }
             
-            prevBButton = backspace;
+            prevBButton = escape;
             
             // Re-queues the poll, so keyboard polling continues every cycle.
             input.AddToQueue();

@@ -124,7 +124,7 @@ namespace Integrity.Component
         protected CameraDescription cameraDescription;
         protected ICameraService cameraService;
 
-        public bool InCameraFrustrum = true;
+        public bool InCameraFrustum = true;
 
         private BoundingSphere boundingSphere;
         public MapComponent(Game game)
@@ -158,11 +158,11 @@ namespace Integrity.Component
         {
             base.Draw();
             // Culling is refreshed every Draw. Derived Draw methods must call base.Draw first so
-            // that InCameraFrustrum is current.
-            InCameraFrustrum = false;
-            if (cameraDescription.BoundingFrustrum.Intersects(boundingSphere))
+            // that InCameraFrustum is current.
+            InCameraFrustum = false;
+            if (cameraDescription.BoundingFrustum.Intersects(boundingSphere))
             {
-                InCameraFrustrum = true;
+                InCameraFrustum = true;
             }
         }
         public virtual bool IsAcceptableCellCompanion(MapCell cell, MapComponent gmc)

@@ -27,7 +27,7 @@ namespace Integrity.Component
         /// </summary>
         private static System.Collections.Hashtable savedBoundingBoxes;
 
-        protected NormalComponentDescription CommonComponentDescription
+        protected NormalComponentDescription NormalComponentDescription
         {
             get { return (NormalComponentDescription)Description; }
         }
@@ -44,7 +44,7 @@ namespace Integrity.Component
         public override void Initialize(IntegrityDescription description)
         {
             base.Initialize(description);
-            model = Game.Content.Load<Model>(CommonComponentDescription.ModelName);
+            model = Game.Content.Load<Model>(NormalComponentDescription.ModelName);
             
             // set up bone transforms to load cache
             // this initialize can be called multiply times with different models,
@@ -62,8 +62,8 @@ namespace Integrity.Component
             MapComponentDescription.MinOffset = MapComponentDescription.BoundingBox.Min;
             MapComponentDescription.MaxOffset = MapComponentDescription.BoundingBox.Max;
 
-            ILightService ics = (ILightService)Game.Services.GetService(typeof(ILightService));
-            lightDescription = ics.LightDescription;
+            ILightService lightService = (ILightService)Game.Services.GetService(typeof(ILightService));
+            lightDescription = lightService.LightDescription;
         }
 
         public override void Draw()
@@ -79,14 +79,12 @@ namespace Integrity.Component
                 boundingSphere = mesh.BoundingSphere.Transform(bones[mesh.ParentBone.Index] * drawWorld);
 
                 // test to see if this is in the frustrum
-                if (cameraDescription.BoundingFrustrum.Intersects(boundingSphere))
+                if (cameraDescription.BoundingFrustum.Intersects(boundingSphere))
                 {
                     Matrix m = bones[mesh.ParentBone.Index];
                     Matrix.Multiply(ref m, ref drawWorld, out m);
-                    // Despite the name this holds the plain inverse of the world matrix, passed as
-                    // g_matWorldInverse.
-                    Matrix instanceTranspose;
-                    Matrix.Invert(ref m, out instanceTranspose);
+                    Matrix worldInverse;
+                    Matrix.Invert(ref m, out worldInverse);
                     
                     for (int j = 0; j < mesh.MeshParts.Count; j++)
                     {
@@ -100,14 +98,14 @@ namespace Integrity.Component
                             Effect effect = modelMeshPart.Effect;
 
                             effect.Parameters["g_matWorld"].SetValue(m);
-                            effect.Parameters["g_matWorldInverse"].SetValue(instanceTranspose);
+                            effect.Parameters["g_matWorldInverse"].SetValue(worldInverse);
                             effect.Parameters["g_matView"].SetValue(cameraDescription.View);
                             effect.Parameters["g_matProj"].SetValue(cameraDescription.Projection);
 
                             effect.Parameters["g_vCameraPositionWS"].SetValue(cameraDescription.Position);
                             effect.Parameters["g_vLightDirectionWS"].SetValue(lightDescription.Direction);
                             effect.Parameters["g_vDirectionalLightColor"].SetValue(lightDescription.Color);
-                            effect.Parameters["g_vLightAmbient"].SetValue(CommonComponentDescription.AmbientLight);
+                            effect.Parameters["g_vLightAmbient"].SetValue(NormalComponentDescription.AmbientLight);
 
                             effect.CurrentTechnique.Passes[0].Apply();
                             GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0,
