@@ -23,8 +23,8 @@ namespace Integrity.Work
         public WorkEventAnimWorldUpdate()
         {
             BonesWorldSpace = new List<Matrix>();
-            // The bone count is fixed here and in Execute, so ParentBones,
-            // BindPose and the animation's bone list must each have at least that many entries.
+            // The bone count is fixed here and in Execute, so ParentBones, BindPose and the
+            // animation's bone list must each have at least AvatarRenderer.BoneCount entries.
             for (int i = 0; i < AvatarRenderer.BoneCount; i++)
                 BonesWorldSpace.Add(Matrix.Identity);
         }
